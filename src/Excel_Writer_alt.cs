@@ -1290,10 +1290,10 @@ namespace ExcelReader2
                             for (int z = 0; z < Files.Length; z++)
                             {
                                 // Needed for addressing file names that are using . between words
-                                int extCheck = Files[z].ToString().LastIndexOf(".udg");
+                                int extCheck = Files[z].Name.LastIndexOf(".udg");
                                 // Only the last occurrence of the suffix is cut off, so a name
                                 // such as "a.b.udg" gives "a.b".
-                                string fileName = Files[z].ToString().Substring(0, extCheck);
+                                string fileName = Files[z].Name.Substring(0, extCheck);
 
                                 tempList.Add(fileName);
                             }
@@ -1301,8 +1301,8 @@ namespace ExcelReader2
                             for (int z = 0; z < Files.Length; z++)
                             {
                                 // Needed for addressing file names that are using . between words
-                                int extCheck = Files[z].ToString().LastIndexOf(".err");
-                                string fileName = Files[z].ToString().Substring(0, extCheck);
+                                int extCheck = Files[z].Name.LastIndexOf(".err");
+                                string fileName = Files[z].Name.Substring(0, extCheck);
 
                                 tempList.Add(fileName);
                             }
@@ -1310,8 +1310,8 @@ namespace ExcelReader2
                             for (int z = 0; z < Files.Length; z++)
                             {
                                 // Needed for addressing file names that are using . between words
-                                int extCheck = Files[z].ToString().LastIndexOf("_err.html");
-                                string fileName = Files[z].ToString().Substring(0, extCheck);
+                                int extCheck = Files[z].Name.LastIndexOf("_err.html");
+                                string fileName = Files[z].Name.Substring(0, extCheck);
 
                                 tempList.Add(fileName);
                             }
@@ -1842,7 +1842,7 @@ namespace ExcelReader2
                         // line of every metafile becomes one series entry.
                         foreach (FileInfo fi in seriesList.SelectedItems)
                         {
-                            string temporary = (string)fi.ToString();
+                            string temporary = (string)fi.Name;
                             string fileString2 = oDirInfo + "\\" + temporary;
                             readFromTemp.Add(ParseMetaFile(fileString2, false));
                         }
