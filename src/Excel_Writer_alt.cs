@@ -490,7 +490,7 @@ namespace ExcelReader2
             {
                 // Releasing the runtime wrapper lets Excel exit once no references remain. The
                 // collection in finally clears any other wrappers that are no longer reachable.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(obj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
                 obj = null;
             }
             catch (Exception ex)
@@ -882,10 +882,10 @@ namespace ExcelReader2
                                             }
                                             first_date_pos++;
                                             data_line = sr.ReadLine();
+                                            tempLine = data_line.Split(sep);
                                             tempString = tempLine[0];
                                             year = Convert.ToInt32(tempString);
                                             size = tempLine.Length;
-                                            tempLine = data_line.Split(sep);
                                         }
                                         while (year < month && data_line != null);
                                         line_no = first_date_pos;
@@ -991,12 +991,7 @@ namespace ExcelReader2
                                             month = tempLine[0].Substring(4);
                                             iYear = Convert.ToInt32(year);
                                             iMonth = Convert.ToInt32(month);
-                                            // The next date is only rebuilt for monthly data. For
-                                            // other periods, tempDate keeps its previous value.
-                                            if (currentPeriod.Equals(12)) // if monthly data
-                                            {
-                                                tempDate = new DateTime(iYear, iMonth, 1); // use month
-                                            }
+                                            tempDate = new DateTime(iYear, iMonth, 1);
                                         }
                                         while (tempDate < firstDate && data_line != null);
                                         line_no = first_date_pos;
@@ -1111,10 +1106,10 @@ namespace ExcelReader2
                     }                  
                     Excel.Range rangy = objSheet.get_Range("B1", misValue);
                     rangy.EntireColumn.Delete(misValue);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rangy);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(rangy)) System.Runtime.InteropServices.Marshal.ReleaseComObject(rangy);
                 }
                 // This sheet's COM reference is released before the next sheet is created.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objSheet);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objSheet)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objSheet);
             }
 
             try
@@ -1125,12 +1120,12 @@ namespace ExcelReader2
                 objApp.ActiveWorkbook.SaveAs(saveFile, misValue, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objRange);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(obColumn);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objRange)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objRange);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(obColumn)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(obColumn);
                 objBook.Close(Type.Missing, Type.Missing, Type.Missing);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objBook);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objBook)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objBook);
                 objApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objApp);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objApp)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objApp);
 
                 Console.ReadLine();
 
@@ -2164,10 +2159,10 @@ namespace ExcelReader2
                     {
                         // The conversion runs on its own thread while the progress dialog is shown
                         // modally. Cancelling the dialog aborts the thread if it is still running.
-                        threadX12A = new System.Threading.Thread(ConvertFiles);
-                        threadX12A.Start();
                         newform = new FrmProgress(fileArray);
                         newform.Owner = this;
+                        threadX12A = new System.Threading.Thread(ConvertFiles);
+                        threadX12A.Start();
 
                         if (newform.ShowDialog() == DialogResult.Cancel)
                         {
