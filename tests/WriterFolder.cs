@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ClosedXML.Excel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,6 +32,103 @@ namespace ExcelReader2.Tests
         public void Write(string name, params string[] lines)
         {
             File.WriteAllLines(Path.Combine(Dir, name), lines);
+        }
+
+        /// <summary>
+        /// An output file of count dated lines from period first of year (period is 12, 4 or 1),
+        /// every value column of line i holding i.
+        /// </summary>
+        public void Data(string name, int period, int year, int first, int count, string columns = "value")
+        {
+            List<string> lines = new List<string> { "date\t" + columns.Replace(' ', '\t'), "----\t-----" };
+            for (int i = 0; i < count; i++)
+            {
+                int p = first - 1 + i;
+                string date = period == 1 ? (year + i).ToString()
+                    : (year + p / period) + ((p % period) + 1).ToString(period == 12 ? "00" : "0");
+                lines.Add(date + string.Concat(Enumerable.Repeat("\t" + (i + 1), columns.Split(' ').Length)));
+            }
+            Write(name, lines.ToArray());
+        }
+
+        /// <summary>Selects items by their text; a listed metafile by its name.</summary>
+        public static void Select(ListBox list, params string[] items)
+        {
+            list.ClearSelected();
+            foreach (string item in items)
+                list.SetSelected(list.Items.Cast<object>().Select(i => Path.GetFileName(i.ToString())).ToList().IndexOf(item), true);
+        }
+
+        /// <summary>
+        /// Answers the next message box with this caption by clicking its button (or closing it),
+        /// from a timer of this thread, and records the caption. When none comes within 30 seconds,
+        /// a waiting progress dialog is closed instead, so that a conversion that died fails the test.
+        /// </summary>
+        public void Answer(string caption, string button = null)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            int ticks = 0;
+            timer.Tick += (sender, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
+                if (box == null && ++ticks == 300) box = Application.OpenForms.OfType<FrmProgress>().FirstOrDefault();
+                if (box == null) return;
+                timer.Stop();
+                Answered.Add(caption);
+                box.BeginInvoke(new Action(() =>
+                {
+                    Button b = box.Controls.OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
+                    if (b != null) b.PerformClick(); else box.Close();
+                }));
+            };
+            timer.Start();
+        }
+
+        public readonly List<string> Answered = new List<string>();
+
+        /// <summary>Selects series and types in a new writer and clicks Go, saving to name in the folder.</summary>
+        public Excel_Writer_alt Convert(string name, bool bySeries, string[] series, params string[] types)
+        {
+            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
+            writer.Show();
+            Select(Get<ListBox>(writer, "seriesList"), series);
+            Select(Get<ListBox>(writer, "fileList"), types);
+            Go(writer, name, bySeries);
+            return writer;
+        }
+
+        public void Go(Excel_Writer_alt writer, string name, bool bySeries)
+        {
+            Get<RadioButton>(writer, bySeries ? "rbtnBySeries" : "rbtnByType").Checked = true;
+            Get<CheckBox>(writer, "cbxViewFile").Checked = false;
+            Get<TextBox>(writer, "textBox1").Text = name;
+            Answer("Success");
+            Get<Button>(writer, "goButton").PerformClick();
+        }
+
+        /// <summary>The saved workbook's sheets, each row as its cells' shown text joined by "|".</summary>
+        public Dictionary<string, string[]> Read(string name)
+        {
+            using (XLWorkbook book = new XLWorkbook(Path.Combine(Dir, name)))
+            {
+                return book.Worksheets.ToDictionary(ws => ws.Name, ws => Enumerable.Range(1, ws.LastRowUsed().RowNumber())
+                    .Select(r => string.Join("|", Enumerable.Range(1, ws.LastColumnUsed().ColumnNumber())
+                        .Select(c => Shown(ws.Cell(r, c))))).ToArray());
+            }
+        }
+
+        /// <summary>A cell's text as its number format shows it, for the formats the writer sets.</summary>
+        private static string Shown(IXLCell cell)
+        {
+            object value = cell.Value;
+            if (value is DateTime) value = ((DateTime)value).ToOADate();
+            if (!(value is double)) return value.ToString();
+            switch (cell.Style.NumberFormat.Format)
+            {
+                case "mmm-yyyy": return DateTime.FromOADate((double)value).ToString("MMM-yyyy", CultureInfo.InvariantCulture);
+                case "0.00": return ((double)value).ToString("0.00", CultureInfo.InvariantCulture);
+                default: return ((double)value).ToString(CultureInfo.InvariantCulture);
+            }
         }
 
         public static T Get<T>(object form, string name)

@@ -1,0 +1,167 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ExcelReader2.Tests
+{
+    public class ConvertTests : WriterFolder
+    {
+        private void AlphaAndBeta()
+        {
+            Write("alpha.udg");
+            Write("beta.udg");
+            Data("alpha.d11", 12, 1998, 1, 24);
+            Data("alpha.a1", 12, 1998, 4, 21);
+            Data("alpha.fct", 12, 2000, 1, 6, "forecast lowerci upperci");
+            Data("beta.d11", 4, 1998, 1, 8);
+            Data("beta.a1", 4, 1998, 1, 8);
+        }
+
+        [Fact]
+        public void BySeriesGivesASheetPerSeriesAlignedOnDates()
+        {
+            AlphaAndBeta();
+            Convert("book.xlsx", true, new[] { "alpha", "beta" }, "Final Seasonally Adjusted Series", "Forecasts", "Original Series");
+
+            var book = Read("book.xlsx");
+            Assert.Equal(new[] { "alpha", "beta" }, book.Keys);
+            string[] alpha = book["alpha"];
+            Assert.Equal("|alpha||||", alpha[0]);
+            Assert.Equal("date|Final Seasonally Adjusted Series|forecast|lowerci|upperci|Original Series", alpha[2]);
+            Assert.Equal("Jan-1998|1.00|x|x|x|x", alpha[3]);
+            Assert.Equal("Apr-1998|4.00|x|x|x|1.00", alpha[6]);
+            Assert.Equal("Jan-2000||1.00|1.00|1.00|", alpha[27]);
+            Assert.Equal(new[] { "|beta|", "date|Final Seasonally Adjusted Series|Original Series", "Q1-1998|1.00|1.00" }, book["beta"].Take(3));
+            Assert.Equal("Q4-1999|8.00|8.00", book["beta"][9]);
+            Assert.Equal(new[] { "Success" }, Answered);
+        }
+
+        [Fact]
+        public void ByTypeSplitsFrequenciesIntoSheets()
+        {
+            AlphaAndBeta();
+            Convert("book.xlsx", false, new[] { "alpha", "beta" }, "Final Seasonally Adjusted Series");
+
+            var book = Read("book.xlsx");
+            Assert.Equal(new[] { "Final Seasonally Adj Series12", "Final Seasonally Adj Series4" }, book.Keys);
+            Assert.Equal("date|alpha", book["Final Seasonally Adj Series12"][1]);
+            Assert.Equal("Q1-1998|1.00", book["Final Seasonally Adj Series4"][2]);
+        }
+    
+        [Fact]
+        public void MetafileSeriesConvertBySeriesAndByType()
+        {
+            AlphaAndBeta();
+            Write("meta.mta", "alpha", "beta");
+            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
+            writer.Show();
+            Get<ComboBox>(writer, "cbxFileFilter").SelectedIndex = 1;
+            Select(Get<ListBox>(writer, "seriesList"), "meta.mta");
+            Select(Get<ListBox>(writer, "fileList"), "Final Seasonally Adjusted Series", "Original Series");
+
+            Go(writer, "series.xlsx", true);
+            Go(writer, "types.xlsx", false);
+
+            Assert.Equal(new[] { "alpha", "beta" }, Read("series.xlsx").Keys);
+            Assert.Equal(new[] { "Final Seasonally Adj Series12", "Final Seasonally Adj Series4", "Original Series12", "Original Series4" },
+                Read("types.xlsx").Keys);
+        }
+
+        [Fact]
+        public void LaterFilesAlignOnTheDatesOfEarlierOnes()
+        {
+            // Per series, d10 comes first, d11 starts later and a1 earlier than d10.
+            foreach (string series in new[] { "mon", "qtr", "ann" }) Write(series + ".udg");
+            Data("mon.d10", 12, 1998, 3, 8);
+            Data("mon.d11", 12, 1998, 5, 8);
+            Data("mon.a1", 12, 1998, 1, 7);
+            Data("qtr.d10", 4, 1999, 1, 4);
+            Data("qtr.d11", 4, 1999, 3, 4);
+            Data("qtr.a1", 4, 1998, 1, 6);
+            Data("ann.d10", 1, 1998, 1, 5);
+            Data("ann.d11", 1, 2000, 1, 3);
+            Data("ann.a1", 1, 1996, 1, 5);
+            Convert("book.xlsx", true, new[] { "ann", "mon", "qtr" }, "Final Seasonal Factors", "Final Seasonally Adjusted Series", "Original Series");
+
+            var book = Read("book.xlsx");
+            Assert.Equal(new[] { "Jan-1998|x|x|1.00", "Feb-1998|x|x|2.00", "Mar-1998|1.00|x|3.00", "Apr-1998|2.00|x|4.00",
+                "May-1998|3.00|1.00|5.00", "Jun-1998|4.00|2.00|6.00", "Jul-1998|5.00|3.00|7.00", "Aug-1998|6.00|4.00|",
+                "Sep-1998|7.00|5.00|", "Oct-1998|8.00|6.00|", "Nov-1998||7.00|", "Dec-1998||8.00|" }, book["mon"].Skip(2));
+            Assert.Equal(new[] { "Q1-1998|x|x|1.00", "Q2-1998|x|x|2.00", "Q3-1998|x|x|3.00", "Q4-1998|x|x|4.00", "Q1-1999|1.00|x|5.00",
+                "Q2-1999|2.00|x|6.00", "Q3-1999|3.00|1.00|", "Q4-1999|4.00|2.00|", "Q1-2000||3.00|", "Q2-2000||4.00|" }, book["qtr"].Skip(2));
+            Assert.Equal(new[] { "1996|x|x|1.00", "1997|x|x|2.00", "1998|1.00|x|3.00", "1999|2.00|x|4.00", "2000|3.00|1.00|5.00",
+                "2001|4.00|2.00|", "2002|5.00|3.00|" }, book["ann"].Skip(2));
+        }
+
+        [Fact]
+        public void GoNeedsAFolderAnExcelNameAndSelectionsAndWarnsOfWhatItCannotDo()
+        {
+            AlphaAndBeta();
+            Write("ghost.mta", "ghost");
+            Write("book.xlsx", "kept");
+            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
+            writer.Show();
+            Button go = Get<Button>(writer, "goButton");
+            TextBox name = Get<TextBox>(writer, "textBox1");
+            name.Text = "book.xlsx";
+            Assert.False(go.Enabled);
+            Select(Get<ListBox>(writer, "seriesList"), "alpha");
+            Assert.False(go.Enabled);
+            Select(Get<ListBox>(writer, "fileList"), "Original Series");
+            Assert.True(go.Enabled);
+            foreach (string wrong in new[] { "book.txt", Path.Combine(Dir, "missing", "book.xlsx"), "" })
+            {
+                name.Text = wrong;
+                Assert.False(go.Enabled);
+            }
+            name.Text = "book.xls";
+            Assert.True(go.Enabled);
+
+            // An existing file is kept when the overwrite question is answered No.
+            name.Text = "book.xlsx";
+            Answer("Save File Exists", "No");
+            go.PerformClick();
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(Dir, "book.xlsx")).Trim());
+
+            // A metafile naming only series without files converts nothing.
+            Get<ComboBox>(writer, "cbxFileFilter").SelectedIndex = 1;
+            Select(Get<ListBox>(writer, "seriesList"), "ghost.mta");
+            Select(Get<ListBox>(writer, "fileList"), "Original Series");
+            name.Text = "ghost.xlsx";
+            Answer("File Error");
+            go.PerformClick();
+            Assert.False(File.Exists(Path.Combine(Dir, "ghost.xlsx")));
+            Assert.Equal(new[] { "Save File Exists", "File Error" }, Answered);
+        }
+
+        [Fact]
+        public void ViewFileUponCompletionStartsExcelWithTheSavedPath()
+        {
+            AlphaAndBeta();
+            string bin = Path.Combine(Dir, "bin");
+            string opened = Path.Combine(Dir, "opened.txt");
+            Directory.CreateDirectory(bin);
+            Write("bin/Excel", "#!/bin/sh", "printf '%s' \"$1\" > '" + opened + "'");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "Excel")).WaitForExit();
+            string path = System.Environment.GetEnvironmentVariable("PATH");
+            System.Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
+                writer.Show();
+                Select(Get<ListBox>(writer, "seriesList"), "alpha");
+                Select(Get<ListBox>(writer, "fileList"), "Original Series");
+                Get<TextBox>(writer, "textBox1").Text = "book.xlsx";
+                Answer("Success");
+                Get<Button>(writer, "goButton").PerformClick();
+                for (int i = 0; i < 100 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+                Assert.Equal(Path.Combine(Dir, "book.xlsx"), File.ReadAllText(opened).Replace('\\', '/'));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+    }
+}
