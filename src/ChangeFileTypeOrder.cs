@@ -160,9 +160,7 @@ namespace ExcelReader2
         #endregion
         /// <summary>
         /// Maps an output file extension to a readable series description. Matching is exact and
-        /// case-sensitive, and any unknown extension returns "Sheet1". Each case must have a
-        /// matching inverse in seriesExt, or a reorder in description mode would turn the extension
-        /// into "Sheet1".
+        /// case-sensitive, and any unknown extension returns "Sheet1".
         /// </summary>
         public static string seriesName(string ext)
         {
@@ -476,10 +474,9 @@ namespace ExcelReader2
             int i1 = 0;
             foreach (object obj in this.fileList.Items)
             {
-                // In description mode each entry is mapped back to its extension. An extension
-                // with no table entry is shown as "Sheet1" and comes back as "Sheet1".
+                // In description mode each entry is mapped back to its extension.
                 if(this.cbxFileType.SelectedIndex.Equals(0))
-                    str1[i1] = ChangeFileTypeOrder.seriesExt(obj.ToString());
+                    str1[i1] = Excel_Writer_alt.seriesExt(obj.ToString());
                 else
                     str1[i1] = obj.ToString();
                 ++i1;
@@ -528,7 +525,7 @@ namespace ExcelReader2
             foreach (object obj in this.fileList.Items)
             {
                 if (this.cbxFileType.SelectedIndex.Equals(0))
-                    str1[i1] = ChangeFileTypeOrder.seriesExt(obj.ToString());
+                    str1[i1] = Excel_Writer_alt.seriesExt(obj.ToString());
                 else
                     str1[i1] = obj.ToString();
                 ++i1;
@@ -573,7 +570,7 @@ namespace ExcelReader2
             {
                 foreach (string t in extensions)
                 {
-                    fileList.Items.Add(seriesName(t));
+                    fileList.Items.Add(Excel_Writer_alt.seriesName(t));
                 }
             }
             else
