@@ -54,8 +54,7 @@ namespace ExcelReader2.Tests
         {
             AlphaAndBeta();
             Write("meta.mta", "alpha", "beta");
-            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
-            writer.Show();
+            Excel_Writer_alt writer = Open();
             Get<ComboBox>(writer, "cbxFileFilter").SelectedIndex = 1;
             Select(Get<ListBox>(writer, "seriesList"), "meta.mta");
             Select(Get<ListBox>(writer, "fileList"), "Final Seasonally Adjusted Series", "Original Series");
@@ -100,8 +99,7 @@ namespace ExcelReader2.Tests
             AlphaAndBeta();
             Write("ghost.mta", "ghost");
             Write("book.xlsx", "kept");
-            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
-            writer.Show();
+            Excel_Writer_alt writer = Open();
             Button go = Get<Button>(writer, "goButton");
             TextBox name = Get<TextBox>(writer, "textBox1");
             name.Text = "book.xlsx";
@@ -148,13 +146,10 @@ namespace ExcelReader2.Tests
             System.Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
             try
             {
-                Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
-                writer.Show();
+                Excel_Writer_alt writer = Open();
                 Select(Get<ListBox>(writer, "seriesList"), "alpha");
                 Select(Get<ListBox>(writer, "fileList"), "Original Series");
-                Get<TextBox>(writer, "textBox1").Text = "book.xlsx";
-                Answer("Success");
-                Get<Button>(writer, "goButton").PerformClick();
+                Go(writer, "book.xlsx", true, view: true);
                 for (int i = 0; i < 100 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
                 Assert.Equal(Path.Combine(Dir, "book.xlsx"), File.ReadAllText(opened).Replace('\\', '/'));
             }

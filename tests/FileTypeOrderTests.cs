@@ -33,8 +33,7 @@ namespace ExcelReader2.Tests
         public void MovingTypesAndSavingReordersTheWriterAndKeepsEveryType()
         {
             foreach (string ext in new[] { "udg", "bct", "a18", "che", "tc" }) Write("s." + ext);
-            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
-            writer.Show();
+            Excel_Writer_alt writer = Open();
             Select(Get<ListBox>(writer, "seriesList"), "s");
             string[] before = { "Backcasts", "Calendar Adjusted Series", "Change Estimates", "Temporary Change" };
             Assert.Equal(before, Types(writer));
@@ -80,8 +79,7 @@ namespace ExcelReader2.Tests
             string last = Path.Combine(Dir, "last");
             Directory.CreateDirectory(last);
             foreach (string ext in new[] { "udg", "bct", "a18" }) Write("last/s." + ext);
-            Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
-            writer.Show();
+            Excel_Writer_alt writer = Open();
             Get<ExpTreeLib.ExpTree>(writer, "outputFileExplorer").ExpandANode(last, true);
             Customize(writer, (dialog, list) =>
             {

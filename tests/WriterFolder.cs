@@ -86,21 +86,28 @@ namespace ExcelReader2.Tests
 
         public readonly List<string> Answered = new List<string>();
 
-        /// <summary>Selects series and types in a new writer and clicks Go, saving to name in the folder.</summary>
-        public Excel_Writer_alt Convert(string name, bool bySeries, string[] series, params string[] types)
+        /// <summary>A new writer, shown as Start's button shows it.</summary>
+        public static Excel_Writer_alt Open()
         {
             Excel_Writer_alt writer = new Excel_Writer_alt(new Start());
             writer.Show();
+            return writer;
+        }
+
+        /// <summary>Selects series and types in a new writer and clicks Go, saving to name in the folder.</summary>
+        public Excel_Writer_alt Convert(string name, bool bySeries, string[] series, params string[] types)
+        {
+            Excel_Writer_alt writer = Open();
             Select(Get<ListBox>(writer, "seriesList"), series);
             Select(Get<ListBox>(writer, "fileList"), types);
             Go(writer, name, bySeries);
             return writer;
         }
 
-        public void Go(Excel_Writer_alt writer, string name, bool bySeries)
+        public void Go(Excel_Writer_alt writer, string name, bool bySeries, bool view = false)
         {
             Get<RadioButton>(writer, bySeries ? "rbtnBySeries" : "rbtnByType").Checked = true;
-            Get<CheckBox>(writer, "cbxViewFile").Checked = false;
+            Get<CheckBox>(writer, "cbxViewFile").Checked = view;
             Get<TextBox>(writer, "textBox1").Text = name;
             Answer("Success");
             Get<Button>(writer, "goButton").PerformClick();
