@@ -1116,7 +1116,7 @@ namespace ExcelReader2
             {
                 // This saves to the path chosen in goButton_Click. If saving fails, for example
                 // because the file is open in Excel, the catch reports it and still closes the
-                // progress form.
+                // progress form unless Cancel has closed it already.
                 objApp.ActiveWorkbook.SaveAs(saveFile, misValue, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
@@ -1144,7 +1144,8 @@ namespace ExcelReader2
                 objApp.Quit();
                 releaseObject(objBook);
                 releaseObject(objApp);
-                newform.BeginInvoke(new Action(() => newform.Close())); // make sure the close happens on the main thread
+                if (newform.IsHandleCreated)
+                    newform.BeginInvoke(new Action(() => newform.Close())); // make sure the close happens on the main thread
             }
             // The workbook is opened in Excel only when the save succeeded.
             if (cbxViewFile.Checked)
