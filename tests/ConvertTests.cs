@@ -1,6 +1,10 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using Xunit;
 
 namespace ExcelReader2.Tests
@@ -131,6 +135,79 @@ namespace ExcelReader2.Tests
             go.PerformClick();
             Assert.False(File.Exists(Path.Combine(Dir, "ghost.xlsx")));
             Assert.Equal(new[] { "Save File Exists", "File Error" }, Answered);
+        }
+
+        /// <summary>
+        /// Runs CancelWhileReadingAndWhileSaving in a process of its own, which an exception that
+        /// ends a thread ends too, as it ends the program: the test host lives on after one.
+        /// </summary>
+        [Fact]
+        public void CancelWhileReadingWritesNothingAndCancelWhileSavingReportsAnErrorAndTheWriterGoesOn()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", '"' + new Uri(typeof(ConvertTests).Assembly.CodeBase).LocalPath + '"')
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true
+            };
+            using (Process run = Process.Start(start))
+            {
+                string errors = run.StandardError.ReadToEnd();
+                run.WaitForExit();
+                Assert.True(run.ExitCode == 0, errors);
+            }
+        }
+
+        [STAThread]
+        public static void Main()
+        {
+            using (ConvertTests test = new ConvertTests())
+                test.CancelWhileReadingAndWhileSaving();
+        }
+
+        private void CancelWhileReadingAndWhileSaving()
+        {
+            string[] series = Enumerable.Range(1, 30).Select(i => "s" + i.ToString("00")).ToArray();
+            foreach (string name in series)
+            {
+                Write(name + ".udg");
+                Data(name + ".d11", 12, 1900, 1, 1200);
+            }
+            Excel_Writer_alt writer = Open();
+            Select(Get<ListBox>(writer, "seriesList"), series);
+            Select(Get<ListBox>(writer, "fileList"), "Final Seasonally Adjusted Series");
+            Get<RadioButton>(writer, "rbtnBySeries").Checked = true;
+
+            CancelGo(writer, "reading.xlsx", bar => true);
+            Assert.False(File.Exists(Path.Combine(Dir, "reading.xlsx")));
+            Assert.Empty(Answered);
+
+            Answer("Error");
+            CancelGo(writer, "saving.xlsx", bar => bar.Value == bar.Maximum);
+            Assert.Equal(new[] { "Error" }, Answered);
+
+            Select(Get<ListBox>(writer, "seriesList"), "s01", "s02");
+            Select(Get<ListBox>(writer, "fileList"), "Final Seasonally Adjusted Series");
+            Go(writer, "two.xlsx", true);
+            Assert.Equal(new[] { "Error", "Success" }, Answered);
+            Assert.Equal(new[] { "s01", "s02" }, Read("two.xlsx").Keys);
+        }
+
+        /// <summary>Clicks Go, then Cancel on the progress dialog once its bar meets when, and waits for the conversion thread.</summary>
+        private static void CancelGo(Excel_Writer_alt writer, string name, Func<ProgressBar, bool> when)
+        {
+            Get<TextBox>(writer, "textBox1").Text = name;
+            Timer timer = new Timer { Interval = 10 };
+            timer.Tick += (sender, e) =>
+            {
+                FrmProgress progress = Application.OpenForms.OfType<FrmProgress>().FirstOrDefault();
+                if (progress == null || !progress.Visible || !when(Get<ProgressBar>(progress, "progressBar1"))) return;
+                timer.Stop();
+                Get<Button>(progress, "cancelButton").PerformClick();
+            };
+            timer.Start();
+            Get<Button>(writer, "goButton").PerformClick();
+            Thread thread = Get<Thread>(writer, "threadX12A");
+            while (thread.IsAlive) Application.DoEvents();
         }
 
         [Fact]
