@@ -63,20 +63,25 @@ namespace ExcelReader2.Tests
         /// Answers the next message box with this caption by clicking its button (or closing it),
         /// from a timer of this thread, and records the caption. When none comes within 30 seconds,
         /// a waiting progress dialog is closed instead, so that a conversion that died fails the test.
+        /// A box that Mono leaves open, when it was answered as it opened, is answered again until
+        /// it is gone.
         /// </summary>
         public void Answer(string caption, string button = null)
         {
             Timer timer = new Timer { Interval = 100 };
             int ticks = 0;
+            Form answered = null;
             timer.Tick += (sender, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
+                Form box = answered ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
                 if (box == null && ++ticks == 300) box = Application.OpenForms.OfType<FrmProgress>().FirstOrDefault();
-                if (box == null) return;
-                timer.Stop();
-                Answered.Add(caption);
+                if (answered != null && (box.IsDisposed || !box.Visible)) timer.Stop();
+                if (box == null || !box.IsHandleCreated || !timer.Enabled) return;
+                if (answered == null) Answered.Add(caption);
+                answered = box;
                 box.BeginInvoke(new Action(() =>
                 {
+                    if (box.IsDisposed) return;
                     Button b = box.Controls.OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
                     if (b != null) b.PerformClick(); else box.Close();
                 }));
