@@ -270,10 +270,10 @@ namespace ExcelReader2
                 case "d18": return "Combined Calendar Adj Factors";
                 case "d5": return "Prelim Seas Factors, D Iter";
                 case "d6": return "Prelim Seas Adj Series, D6";
-                case "d8b": return "Final Unmod SI ratios w/ labels";
+                case "d8b": return "Final Unmod SI ratios, labelled";
                 case "d9": return "Final SI Ratio Replace Vals";
                 case "e1": return "Original Mod for Extremes";
-                case "e11": return "Seas Adj w/ Alt Ext Value Mod";
+                case "e11": return "Seas Adj with Alt Ext Value Mod";
                 case "e2": return "Mod Seasonally Adj Series";
                 case "e5": return "% Change in  Original Series";
                 case "e6": return "% Change in Seas Adj Series";
@@ -294,8 +294,8 @@ namespace ExcelReader2
 				case "sfd": return "Forecast of Seasonal Comp";
 				case "afd": return "Forecast of SEATS Seas Adj";
 				case "yfd": return "Forecast of Transitory Comp";
-				case "sec": return "SEATS Seas Adj w/Const";
-				case "stc": return "SEATS Trend Comp w/Const";
+				case "sec": return "SEATS Seas Adj with Const";
+				case "stc": return "SEATS Trend Comp with Const";
 				case "sta": return "Tot Adj Factors for SEATS SA";
 				case "dsa": return "Fully Diff Trans SEATS SA";
 				case "dtr": return "Fully Diff Trans SEATS Trend";
@@ -651,7 +651,9 @@ namespace ExcelReader2
                         }
                         if (multOrsing[i].Equals("M"))
                         {
-                            objSheet.Name = fileToCreate + periodFlags[i];
+                            // The name is cut so that it still fits Excel's 31 characters with
+                            // the period appended.
+                            objSheet.Name = fileToCreate.Substring(0, Math.Min(fileToCreate.Length, 31 - periodFlags[i].ToString().Length)) + periodFlags[i];
                         }
                         else
                         {
@@ -1608,6 +1610,7 @@ namespace ExcelReader2
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
+                                WorksheetCount = 1; // one sheet unless the type is split by frequency below
                                 fileString = temporary2.ToString();
                                 string end;
                                 if (cbxFileType.SelectedIndex.Equals(0))
@@ -1902,6 +1905,7 @@ namespace ExcelReader2
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
+                                WorksheetCount = 1; // one sheet unless the type is split by frequency below
                                 fileString = temporary2.ToString();
                                 string end;
                                 if (cbxFileType.SelectedIndex.Equals(0))

@@ -643,6 +643,7 @@ namespace ExcelReader2
                             int j = 0;
                             foreach (String s_ext in fileList.SelectedItems)
                             {
+                                rowColFlags = 1;
                                 string multipleFiles, ext;
                                 string fileExt = s_ext.ToString();
                                 if (cbxFileType.SelectedIndex.Equals(0))
@@ -755,8 +756,7 @@ namespace ExcelReader2
                                     periodFlags.Add(distinctPS[0]);
                                     multOrsing.Add("S");
                                 }
-                                // rowColFlags keeps its last value across types. After a split, a
-                                // later single-period type advances j by that split's count.
+                                // j advances by the number of sheets this type produced.
                                 j = j + rowColFlags;
                             }
                         }
@@ -830,6 +830,7 @@ namespace ExcelReader2
                             int j = 0;
                             foreach (String f in fileList.SelectedItems)
                             {
+                                rowColFlags = 1;
                                 string fileExt = f.ToString();
                                 string multipleFiles, ext;
                                 if (cbxFileType.SelectedIndex.Equals(0))
@@ -855,7 +856,7 @@ namespace ExcelReader2
                                 int[] periodSpacing = new int[fileArray[j].Count];
                                 int k = 0;
                                 // A type with no existing files skips the split and advances j by
-                                // the current rowColFlags.
+                                // one.
                                 if (fileArray[j].Count.Equals(0))
                                 {
                                     j = j + rowColFlags;
@@ -1147,9 +1148,9 @@ namespace ExcelReader2
 
                         if (multOrsing[k].Equals("M"))
                         {
-                            // Unlike the first sheet, later sheets have no fallback if Excel
-                            // rejects the name.
-                            worksheet.Name = series + periodFlags[k];
+                            // Unlike the first sheet, later sheets have no fallback. The name is
+                            // cut so that it still fits Excel's 31 characters with the period.
+                            worksheet.Name = series.Substring(0, Math.Min(series.Length, 31 - periodFlags[k].ToString().Length)) + periodFlags[k];
                         }
                         else
                         {
@@ -2236,13 +2237,13 @@ namespace ExcelReader2
                 case "d6":
                     return "Prelim Seas Adj Series, D6";
                 case "d8b":
-                    return "Final Unmod SI ratios w/ labels";
+                    return "Final Unmod SI ratios, labelled";
                 case "d9":
                     return "Final SI Ratio Replace Vals";
                 case "e1":
                     return "Original Mod for Extremes";
                 case "e11":
-                    return "Seas Adj w/ Alt Ext Value Mod";
+                    return "Seas Adj with Alt Ext Value Mod";
                 case "e2":
                     return "Mod Seasonally Adj Series";
                 case "e5":

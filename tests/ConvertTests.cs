@@ -51,6 +51,20 @@ namespace ExcelReader2.Tests
             Assert.Equal(new[] { "Final Seasonally Adj Series12", "Final Seasonally Adj Series4" }, book.Keys);
             Assert.Equal("date|alpha", book["Final Seasonally Adj Series12"][1]);
             Assert.Equal("Q1-1998|1.00", book["Final Seasonally Adj Series4"][2]);
+
+            // A split type before three single-frequency types, and a split type whose name leaves no
+            // room for the period.
+            Data("alpha.d12", 12, 1998, 1, 12);
+            Data("alpha.d8", 12, 1998, 1, 12);
+            Data("alpha.d8b", 12, 1998, 1, 12, "d8b");
+            Data("beta.d8b", 4, 1998, 1, 4, "d8b");
+            string d8b = "Final Unmodified SI ratios, with labels for outliers and extreme values";
+            Convert("more.xlsx", false, new[] { "alpha", "beta" }, "Final Seasonally Adjusted Series", "Final Trend Cycle", "Final Unmodified SI ratios", "Forecasts");
+            Convert("labels.xlsx", false, new[] { "alpha", "beta" }, d8b);
+
+            Assert.Equal(new[] { "Final Seasonally Adj Series12", "Final Seasonally Adj Series4", "Final Trend Cycle", "Final Unmodified SI ratios", "Forecasts" },
+                Read("more.xlsx").Keys);
+            Assert.Equal(new[] { "Final Unmod SI ratios, labelled", "Final Unmod SI ratios, labelle4" }, Read("labels.xlsx").Keys);
         }
     
         [Fact]
