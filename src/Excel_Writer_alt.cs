@@ -884,6 +884,7 @@ namespace ExcelReader2
                                             }
                                             first_date_pos++;
                                             data_line = sr.ReadLine();
+                                            if (data_line == null) break;
                                             tempLine = data_line.Split(sep);
                                             tempString = tempLine[0];
                                             year = Convert.ToInt32(tempString);
@@ -891,6 +892,7 @@ namespace ExcelReader2
                                         }
                                         while (year < month && data_line != null);
                                         line_no = first_date_pos;
+                                        if (data_line == null) continue;
                                     }
                                 }
                                 // The first file fills column A with the dates. Its values start
@@ -988,6 +990,7 @@ namespace ExcelReader2
                                             }
                                             first_date_pos++;
                                             data_line = sr.ReadLine();
+                                            if (data_line == null) break;
                                             tempLine = data_line.Split(sep);
                                             year = tempLine[0].Substring(0, 4);
                                             month = tempLine[0].Substring(4);
@@ -997,6 +1000,7 @@ namespace ExcelReader2
                                         }
                                         while (tempDate < firstDate && data_line != null);
                                         line_no = first_date_pos;
+                                        if (data_line == null) continue;
                                     }
                                 }
                                 if (write_pos.Equals(0))

@@ -1413,18 +1413,15 @@ namespace ExcelReader2
                                             }
                                             row_count++;
                                             line = sr.ReadLine();
-                                            // sy and num_columns are taken from the buffer that
-                                            // was just written, before buffer is re-split. So the
-                                            // loop test compares the year of the row written, not
-                                            // the year of the new line.
+                                            // At the end of the file nothing is left to write.
+                                            if (line == null) break;
+                                            buffer = line.Split('\t');
                                             sy = buffer[0];
                                             iYr = Convert.ToInt32(sy);
                                             num_columns = buffer.Length;
-                                            // When ReadLine returns null, Split is called on null
-                                            // before the loop condition is tested.
-                                            buffer = line.Split('\t');
 
                                         } while (iYr < iYrPrev && line != null);
+                                        if (line == null) continue;
                                     }
                                 }    
                                 // The first file in a sheet writes the date into column A and its
@@ -1521,7 +1518,7 @@ namespace ExcelReader2
                                     {
                                         // This is the dated version of the row-insert loop. The
                                         // date of the next line is parsed after the current row is
-                                        // written, and dt is refreshed only when period is 12.
+                                        // written.
                                         do
                                         {
                                             //Current series
@@ -1541,20 +1538,16 @@ namespace ExcelReader2
                                             }
                                             row_count++;
                                             line = sr.ReadLine();
+                                            if (line == null) break;
                                             buffer = line.Split('\t');
                                             sy1 = buffer[0].Substring(0, 4);
                                             sm = buffer[0].Substring(4);
                                             iYr = Convert.ToInt32(sy1);
                                             iMo = Convert.ToInt32(sm);
-                                            // For period 4 or 2, dt stays at the value of the row
-                                            // already written. The loop test then uses that stale
-                                            // dt.
-                                            if (period.Equals(12))
-                                            {
-                                                dt = new DateTime(iYr, iMo, 1);
-                                            }
+                                            dt = new DateTime(iYr, iMo, 1);
 
                                         } while (dt < dPrev && line != null);
+                                        if (line == null) continue;
                                     }
                                 }   
                                 //First file

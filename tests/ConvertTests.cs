@@ -88,8 +88,9 @@ namespace ExcelReader2.Tests
         [Fact]
         public void LaterFilesAlignOnTheDatesOfEarlierOnes()
         {
-            // Per series, d10 comes first, d11 starts later and a1 earlier than d10.
-            foreach (string series in new[] { "mon", "qtr", "ann" }) Write(series + ".udg");
+            // Per series, d10 comes first, d11 starts later and a1 earlier than d10; for old and oldm,
+            // a1 ends before d10 begins.
+            foreach (string series in new[] { "mon", "qtr", "ann", "old", "oldm" }) Write(series + ".udg");
             Data("mon.d10", 12, 1998, 3, 8);
             Data("mon.d11", 12, 1998, 5, 8);
             Data("mon.a1", 12, 1998, 1, 7);
@@ -99,7 +100,11 @@ namespace ExcelReader2.Tests
             Data("ann.d10", 1, 1998, 1, 5);
             Data("ann.d11", 1, 2000, 1, 3);
             Data("ann.a1", 1, 1996, 1, 5);
-            Convert("book.xlsx", true, new[] { "ann", "mon", "qtr" }, "Final Seasonal Factors", "Final Seasonally Adjusted Series", "Original Series");
+            Data("old.d10", 1, 2000, 1, 2);
+            Data("old.a1", 1, 1990, 1, 2);
+            Data("oldm.d10", 12, 2000, 7, 2);
+            Data("oldm.a1", 12, 1999, 7, 2);
+            Convert("book.xlsx", true, new[] { "ann", "mon", "old", "oldm", "qtr" }, "Final Seasonal Factors", "Final Seasonally Adjusted Series", "Original Series");
 
             var book = Read("book.xlsx");
             Assert.Equal(new[] { "Jan-1998|x|x|1.00", "Feb-1998|x|x|2.00", "Mar-1998|1.00|x|3.00", "Apr-1998|2.00|x|4.00",
@@ -109,6 +114,8 @@ namespace ExcelReader2.Tests
                 "Q2-1999|2.00|x|6.00", "Q3-1999|3.00|1.00|", "Q4-1999|4.00|2.00|", "Q1-2000||3.00|", "Q2-2000||4.00|" }, book["qtr"].Skip(2));
             Assert.Equal(new[] { "1996|x|x|1.00", "1997|x|x|2.00", "1998|1.00|x|3.00", "1999|2.00|x|4.00", "2000|3.00|1.00|5.00",
                 "2001|4.00|2.00|", "2002|5.00|3.00|" }, book["ann"].Skip(2));
+            Assert.Equal(new[] { "1990|x|1.00", "1991|x|2.00", "2000|1.00|", "2001|2.00|" }, book["old"].Skip(2));
+            Assert.Equal(new[] { "Jul-1999|x|1.00", "Aug-1999|x|2.00", "Jul-2000|1.00|", "Aug-2000|2.00|" }, book["oldm"].Skip(2));
         }
 
         [Fact]
