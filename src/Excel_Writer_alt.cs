@@ -2247,7 +2247,7 @@ namespace ExcelReader2
                     string line = sr.ReadLine();
                     
                     // read until end of file
-                    while (line != null && line != "")
+                    while (line != null)
                     {
                         // Get the input and output file info
                         line = line.Trim();
@@ -2289,7 +2289,7 @@ namespace ExcelReader2
                                     {
                                         currentInFile = in_file.Substring(in_file.LastIndexOf("\\") + 1);
                                         currentOutFile = currentInFile;
-                                        currentInDir = in_file.Substring(0, in_file.LastIndexOf("\\"));
+                                        currentInDir = in_file.Substring(0, in_file.LastIndexOf("\\") + 1);
                                         currentOutDir = currentInDir;
                                     }
                                     else
@@ -2373,6 +2373,7 @@ namespace ExcelReader2
                         alMetaDirectoriesOut.Add(currentOutDir);
 
                         line = sr.ReadLine();
+                        lineCount++;
                     }
                 }
                 catch

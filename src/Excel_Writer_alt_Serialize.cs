@@ -843,9 +843,8 @@ namespace ExcelReader2
                                 {
                                     string fileName = s.ToString();
                                     // This branch adds a backslash after the directory, unlike the
-                                    // by-series branch. Most stored directories already end in
-                                    // one, so the path gets a doubled separator, which Windows
-                                    // accepts.
+                                    // by-series branch. The stored directories already end in one,
+                                    // so the path gets a doubled separator, which Windows accepts.
                                     multipleFiles = alMetaDirectoriesOut[o] + @"\" + fileName + @"." + ext;
                                     if (File.Exists(multipleFiles))
                                     {
@@ -1806,7 +1805,7 @@ namespace ExcelReader2
                     string aLine;
                     aLine = sr.ReadLine();
 
-                    while (aLine != null && aLine != "")
+                    while (aLine != null)
                     {
                         aLine = aLine.Trim();
                         //If there is no space, then no - spec file was given.
@@ -1850,9 +1849,7 @@ namespace ExcelReader2
                                         pInputFile = inputFile.Substring(inputFile.LastIndexOf(@"\") + 1);
                                         pOutputFile = pInputFile;
 
-                                        // This directory has no trailing backslash, unlike the
-                                        // other path branches.
-                                        pInputDirectory = inputFile.Substring(0, inputFile.LastIndexOf(@"\"));
+                                        pInputDirectory = inputFile.Substring(0, inputFile.LastIndexOf(@"\") + 1);
                                         pOutputDirectory = pInputDirectory;
                                     }
                                     else
@@ -1939,11 +1936,11 @@ namespace ExcelReader2
                         alMetaDirectoriesOut.Add(pOutputDirectory);
 
                         aLine = sr.ReadLine();
+                        linesProcessed++;
                     } // end while
                 } // end try
                 catch
                 {
-                    // linesProcessed is never incremented, so the message always reports line 1.
                     MessageBox.Show("There was a problem reading line " + linesProcessed + " of your metafile.");
                     return false;
                 }// end catch

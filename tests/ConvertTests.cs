@@ -71,7 +71,10 @@ namespace ExcelReader2.Tests
         public void MetafileSeriesConvertBySeriesAndByType()
         {
             AlphaAndBeta();
-            Write("meta.mta", "alpha", "beta");
+            // A quoted line names a series by its full path, in a folder whose name has a space.
+            Directory.CreateDirectory(Path.Combine(Dir, "run 2"));
+            Data("run 2/gamma.d11", 12, 1998, 1, 3);
+            Write("meta.mta", "alpha", "beta", '"' + Dir + "\\run 2\\gamma\"");
             Excel_Writer_alt writer = Open();
             Get<ComboBox>(writer, "cbxFileFilter").SelectedIndex = 1;
             Select(Get<ListBox>(writer, "seriesList"), "meta.mta");
@@ -80,7 +83,7 @@ namespace ExcelReader2.Tests
             Go(writer, "series.xlsx", true);
             Go(writer, "types.xlsx", false);
 
-            Assert.Equal(new[] { "alpha", "beta" }, Read("series.xlsx").Keys);
+            Assert.Equal(new[] { "alpha", "beta", "gamma" }, Read("series.xlsx").Keys);
             Assert.Equal(new[] { "Final Seasonally Adj Series12", "Final Seasonally Adj Series4", "Original Series12", "Original Series4" },
                 Read("types.xlsx").Keys);
         }
