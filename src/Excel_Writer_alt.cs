@@ -1122,8 +1122,9 @@ namespace ExcelReader2
             {
                 // This saves to the path chosen in goButton_Click. If saving fails, for example
                 // because the file is open in Excel, the catch reports it and still closes the
-                // progress form unless Cancel has closed it already.
-                objApp.ActiveWorkbook.SaveAs(saveFile, misValue, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
+                // progress form unless Cancel has closed it already. The format follows the
+                // extension, .xls or .xlsx.
+                objApp.ActiveWorkbook.SaveAs(saveFile, getFileExtension(saveFile).Equals("xls") ? Excel.XlFileFormat.xlExcel8 : Excel.XlFileFormat.xlOpenXMLWorkbook, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
                 if (System.Runtime.InteropServices.Marshal.IsComObject(objRange)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objRange);
@@ -1146,7 +1147,7 @@ namespace ExcelReader2
                 MessageBox.Show("Error in writing the Excel File. Make sure the Excel file you are trying to save to is not open." + fileWithErrors, "Error" , MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // The workbook is closed and Excel is quit on failure too, so no hidden Excel
                 // process stays behind.
-                objBook.Close(true, misValue, misValue);
+                objBook.Close(false, misValue, misValue);
                 objApp.Quit();
                 releaseObject(objBook);
                 releaseObject(objApp);

@@ -1683,10 +1683,10 @@ namespace ExcelReader2
             //Save the file
             try
             {
-                // SaveAs writes to the path picked in goButton_Click. If the save fails, for
-                // example because the file is open in Excel, the catch shows a message and closes
-                // the workbook with save set to true.
-                excelWo.ActiveWorkbook.SaveAs(saveFile, misValue, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
+                // SaveAs writes to the path picked in goButton_Click, in the format of its
+                // extension. If the save fails, for example because the file is open in Excel, the
+                // catch shows a message and closes the workbook without saving it.
+                excelWo.ActiveWorkbook.SaveAs(saveFile, getFileExtension(saveFile).Equals("xls") ? Excel.XlFileFormat.xlExcel8 : Excel.XlFileFormat.xlOpenXMLWorkbook, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
 
                 //Must dispose or the object won't let go of the file!!!!
                 System.GC.Collect();
@@ -1715,7 +1715,7 @@ namespace ExcelReader2
                 MessageBox.Show("Error in writing the Excel File. Make sure the Excel file you " +
                                 "are trying to save to is not open.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                workbook.Close(true, misValue, misValue);
+                workbook.Close(false, misValue, misValue);
                 excelWo.Quit();
                 releaseObject(workbook);
                 releaseObject(excelWo);

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using Timer = System.Windows.Forms.Timer;
 using Xunit;
 
@@ -144,6 +146,17 @@ namespace ExcelReader2.Tests
             name.Text = "book.xls";
             Assert.True(go.Enabled);
 
+            // An .xls name gets a workbook in the Excel 97-2003 format.
+            Answer("Success");
+            go.PerformClick();
+            using (FileStream xls = File.OpenRead(Path.Combine(Dir, "book.xls")))
+            {
+                ISheet sheet = new HSSFWorkbook(xls).GetSheetAt(0);
+                Assert.Equal("alpha", sheet.SheetName);
+                Assert.Equal("mmm-yyyy", sheet.GetRow(2).GetCell(0).CellStyle.GetDataFormatString());
+                Assert.Equal(4, sheet.GetRow(5).GetCell(1).NumericCellValue);
+            }
+
             // An existing file is kept when the overwrite question is answered No.
             name.Text = "book.xlsx";
             Answer("Save File Exists", "No");
@@ -158,7 +171,7 @@ namespace ExcelReader2.Tests
             Answer("File Error");
             go.PerformClick();
             Assert.False(File.Exists(Path.Combine(Dir, "ghost.xlsx")));
-            Assert.Equal(new[] { "Save File Exists", "File Error" }, Answered);
+            Assert.Equal(new[] { "Success", "Save File Exists", "File Error" }, Answered);
         }
 
         /// <summary>

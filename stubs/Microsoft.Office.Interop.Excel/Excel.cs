@@ -1,11 +1,14 @@
 // Stand-in for Excel's interop assembly (Microsoft.Office.Interop.Excel). Excel is the host
 // program the Excel Writer drives and it cannot run here; this keeps the same namespace and only
-// the members the writer calls, and does the work on an xlsx workbook through ClosedXML.
+// the members the writer calls, and does the work on an xlsx workbook through ClosedXML. A workbook
+// saved in the Excel 97-2003 format is written through NPOI.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using ClosedXML.Excel;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -13,6 +16,12 @@ namespace Microsoft.Office.Interop.Excel
     {
         xlShiftDown = -4121,
         xlShiftToRight = -4161
+    }
+
+    public enum XlFileFormat
+    {
+        xlOpenXMLWorkbook = 51,
+        xlExcel8 = 56
     }
 
     public enum XlSaveAsAccessMode
@@ -77,15 +86,47 @@ namespace Microsoft.Office.Interop.Excel
 
         public Sheets Worksheets { get; private set; }
 
-        /// <summary>Writes the workbook as xlsx to the path as given, whatever its extension.</summary>
+        /// <summary>
+        /// Writes the workbook to the path as given, whatever its extension: as an Excel 97-2003
+        /// workbook for xlExcel8, else as xlsx.
+        /// </summary>
         public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword,
             object ReadOnlyRecommended, object CreateBackup, XlSaveAsAccessMode AccessMode,
             object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local)
         {
             using (FileStream stream = new FileStream((string)Filename, FileMode.Create))
             {
-                book.SaveAs(stream);
+                if (XlFileFormat.xlExcel8.Equals(FileFormat)) SaveAsXls(stream);
+                else book.SaveAs(stream);
             }
+        }
+
+        /// <summary>Copies every sheet's values and number formats into an Excel 97-2003 workbook.</summary>
+        private void SaveAsXls(Stream stream)
+        {
+            HSSFWorkbook xls = new HSSFWorkbook();
+            Dictionary<string, ICellStyle> styles = new Dictionary<string, ICellStyle>();
+            foreach (IXLWorksheet sheet in book.Worksheets)
+            {
+                ISheet copy = xls.CreateSheet(sheet.Name);
+                foreach (IXLCell cell in sheet.CellsUsed())
+                {
+                    IRow row = copy.GetRow(cell.Address.RowNumber - 1) ?? copy.CreateRow(cell.Address.RowNumber - 1);
+                    ICell target = row.CreateCell(cell.Address.ColumnNumber - 1);
+                    if (cell.DataType == XLDataType.Number) target.SetCellValue(cell.GetDouble());
+                    else if (cell.DataType == XLDataType.DateTime) target.SetCellValue(cell.GetDateTime());
+                    else target.SetCellValue(cell.GetString());
+                    string format = cell.Style.NumberFormat.Format;
+                    if (format == "") continue;
+                    if (!styles.ContainsKey(format))
+                    {
+                        styles[format] = xls.CreateCellStyle();
+                        styles[format].DataFormat = xls.CreateDataFormat().GetFormat(format);
+                    }
+                    target.CellStyle = styles[format];
+                }
+            }
+            xls.Write(stream);
         }
 
         public void Close(object SaveChanges, object Filename, object RouteWorkbook)
