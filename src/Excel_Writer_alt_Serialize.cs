@@ -2697,9 +2697,11 @@ namespace ExcelReader2
                         seriesDataFile = oDirInfo.ToString() + @"\" + dataname + s;
                         if (File.Exists(seriesDataFile))
                         {
-                            if (!fileList.Items.Contains(seriesName(s.Substring(1))))
+                            // Index 1 of cbxFileType lists the extensions themselves.
+                            string item = cbxFileType.SelectedIndex.Equals(0) ? seriesName(s.Substring(1)) : s.Substring(1);
+                            if (!fileList.Items.Contains(item))
                             {
-                                fileList.Items.Add(seriesName(s.Substring(1)));
+                                fileList.Items.Add(item);
                             }
                         }
                     }
@@ -2717,8 +2719,10 @@ namespace ExcelReader2
                     {
                         usi = extensions[j].ToString().LastIndexOf(".");
                         var tempDataname = extensions[j].ToString().Substring(usi + 1);
-                        if (!fileList.Items.Contains(seriesName(tempDataname)))
-                            fileList.Items.Add(seriesName(tempDataname));
+                        if (cbxFileType.SelectedIndex.Equals(0))
+                            tempDataname = seriesName(tempDataname);
+                        if (!fileList.Items.Contains(tempDataname))
+                            fileList.Items.Add(tempDataname);
                     }
                 }
             }
