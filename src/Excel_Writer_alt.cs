@@ -67,9 +67,8 @@ namespace ExcelReader2
                 if (fi.Exists)
                 {
                     XmlSerializer xs = new XmlSerializer(typeof(FileTypeOrder));
-                    TextReader reader = new StreamReader(xmf);
-                    ds = (FileTypeOrder)xs.Deserialize(reader);
-                    reader.Close();
+                    using (TextReader reader = new StreamReader(xmf))
+                        ds = (FileTypeOrder)xs.Deserialize(reader);
                 }
                 else ds = new FileTypeOrder();
             }
@@ -1193,6 +1192,7 @@ namespace ExcelReader2
                 // at once.
                 if (tempLine[0].Length.Equals(4))
                 {
+                    sr.Close();
                     return 1;
                 }
                 // Otherwise the token is read as four year digits followed by the period number.
@@ -1204,6 +1204,7 @@ namespace ExcelReader2
                 years[a] = tempMonth;
                 a++;
             }
+            sr.Close();
             // The largest period seen among the sampled rows decides the frequency. Unused slots
             // stay 0. For example, sampled periods 1,2,3,4,1,2,3 give a maximum of 4, which maps
             // to quarterly.

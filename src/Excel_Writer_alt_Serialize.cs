@@ -395,12 +395,10 @@ namespace ExcelReader2
                     System.Xml.Serialization.XmlSerializer x =
                         new System.Xml.Serialization.XmlSerializer(
                         typeof(FileTypeOrder));
-                    TextReader r =
-                        new StreamReader(xmf);
+                    using (TextReader r =
+                        new StreamReader(xmf))
+                        ds = (FileTypeOrder)x.Deserialize(r);
 
-                    ds = (FileTypeOrder)x.Deserialize(r);
-
-                    r.Close();
                 }
                 else
                     ds = new FileTypeOrder();
@@ -973,10 +971,10 @@ namespace ExcelReader2
                     {
                         // The conversion runs on a worker thread while the progress dialog is
                         // shown modally. Cancel calls Abort on the thread.
-                        threadX12A = new Thread(new ThreadStart(ConvertFiles));
-                        threadX12A.Start();
                         newform = new FrmProgress(fileArray);
                         newform.Owner = this;
+                        threadX12A = new Thread(new ThreadStart(ConvertFiles));
+                        threadX12A.Start();
                         if (newform.ShowDialog() == DialogResult.Cancel)
                         {
                             try
