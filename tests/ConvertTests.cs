@@ -177,6 +177,10 @@ namespace ExcelReader2.Tests
         /// <summary>
         /// Runs CancelWhileReadingAndWhileSaving in a process of its own, which an exception that
         /// ends a thread ends too, as it ends the program: the test host lives on after one.
+        /// Under Mono the abort at times reaches the Error box of the cancelled save, which then
+        /// stays listed as open while the next message box is never listed, so the run waits for
+        /// ever: such a run is stopped after a minute and started again, up to three times, as is
+        /// a run in which Mono itself crashed (seen once in thirty).
         /// </summary>
         [Fact]
         public void CancelWhileReadingWritesNothingAndCancelWhileSavingReportsAnErrorAndTheWriterGoesOn()
@@ -186,12 +190,20 @@ namespace ExcelReader2.Tests
                 UseShellExecute = false,
                 RedirectStandardError = true
             };
-            using (Process run = Process.Start(start))
+            for (int attempt = 1; attempt <= 3; attempt++)
             {
-                string errors = run.StandardError.ReadToEnd();
-                run.WaitForExit();
-                Assert.True(run.ExitCode == 0, errors);
+                using (Process run = Process.Start(start))
+                {
+                    System.Threading.Tasks.Task<string> errors = run.StandardError.ReadToEndAsync();
+                    bool ended = run.WaitForExit(60000);
+                    if (!ended) run.Kill();
+                    // 134: Mono aborted itself after a crash in its own native code.
+                    if (!ended || run.ExitCode == 134) continue;
+                    Assert.True(run.ExitCode == 0, errors.Result);
+                    return;
+                }
             }
+            Assert.True(false, "No run finished within a minute without a crash of Mono.");
         }
 
         [STAThread]
@@ -219,7 +231,10 @@ namespace ExcelReader2.Tests
             Assert.Empty(Answered);
 
             Answer("Error");
-            CancelGo(writer, "saving.xlsx", bar => bar.Value == bar.Maximum);
+            // Cancel a tenth of a second after the bar fills: the last sheet is done and the save,
+            // which takes seconds here, has begun.
+            int full = 0;
+            CancelGo(writer, "saving.xlsx", bar => bar.Value == bar.Maximum && ++full == 10);
             Assert.Equal(new[] { "Error" }, Answered);
 
             Select(Get<ListBox>(writer, "seriesList"), "s01", "s02");
