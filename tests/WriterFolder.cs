@@ -26,7 +26,22 @@ namespace ExcelReader2.Tests
         {
             Directory.CreateDirectory(Dir);
             File.WriteAllText(ConfigFile, Dir + "\n");
-            Console.SetIn(new StringReader(""));
+            Console.SetIn(new PausingReader());
+        }
+
+        /// <summary>
+        /// Console input for the Console.ReadLine that ConvertFiles calls just before its message
+        /// box: it pauses a moment, so that the progress dialog is open before the box opens. Under
+        /// Mono a form opened on one thread while another opens one can be missing from
+        /// Application.OpenForms, and the box is then never answered.
+        /// </summary>
+        private class PausingReader : TextReader
+        {
+            public override string ReadLine()
+            {
+                System.Threading.Thread.Sleep(300);
+                return null;
+            }
         }
 
         public void Write(string name, params string[] lines)
@@ -73,7 +88,15 @@ namespace ExcelReader2.Tests
             Form answered = null;
             timer.Tick += (sender, e) =>
             {
-                Form box = answered ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
+                Form box;
+                try
+                {
+                    box = answered ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption);
+                }
+                catch (InvalidOperationException)
+                {
+                    return; // another thread opened or closed a form meanwhile
+                }
                 if (box == null && ++ticks == 300) box = Application.OpenForms.OfType<FrmProgress>().FirstOrDefault();
                 if (answered != null && (box.IsDisposed || !box.Visible)) timer.Stop();
                 if (box == null || !box.IsHandleCreated || !timer.Enabled) return;
