@@ -68,16 +68,16 @@ namespace ExcelReader2
                 {
                     XmlSerializer xs = new XmlSerializer(typeof(FileTypeOrder));
                     using (TextReader reader = new StreamReader(xmf))
-                        ds = (FileTypeOrder)xs.Deserialize(reader);
+                        fileTypeOrder = (FileTypeOrder)xs.Deserialize(reader);
                 }
-                else ds = new FileTypeOrder();
+                else fileTypeOrder = new FileTypeOrder();
             }
             catch
             {
-                ds = new FileTypeOrder();
+                fileTypeOrder = new FileTypeOrder();
             }
             // extensions decides which types the file list offers and in what order.
-            extensions = ds.extensions;
+            extensions = fileTypeOrder.extensions;
 
             cbxFileFilter.SelectedIndex = 0;
             PopulateSeriesForMetafile();
@@ -518,10 +518,10 @@ namespace ExcelReader2
         /// </summary>
         private void checkInputs()
         {
-            if (textBox1.Text != "")
+            if (txtSaveFile.Text != "")
             {
-                FileInfo fi = new FileInfo(textBox1.Text);
-                if (IsFileNameValid(textBox1.Text) && (fi.Extension.Equals(".xlsx") || fi.Extension.Equals(".xls")))
+                FileInfo fi = new FileInfo(txtSaveFile.Text);
+                if (IsFileNameValid(txtSaveFile.Text) && (fi.Extension.Equals(".xlsx") || fi.Extension.Equals(".xls")))
                 {
                     if (fileList.SelectedIndex > -1 && seriesList.SelectedIndex > -1)
                     {
@@ -820,7 +820,7 @@ namespace ExcelReader2
                                     year = Convert.ToInt32(tempString);
                                 }
                                 size = tempLine.Length;
-                                int month = 0;
+                                int sheetYear = 0;
                                 // On the first data line of any file after the first, its start
                                 // date is compared with the date already in column A at the first
                                 // data row. The result decides where its rows go.
@@ -829,18 +829,17 @@ namespace ExcelReader2
                                     // figure out new write position based on comparison
                                     if (isMultiple)
                                     {
-                                        // In annual mode, column A holds plain year numbers. This
-                                        // variable carries a year despite its name.
-                                        month = Convert.ToInt32(((Excel.Range)objSheet.Cells[4, 1]).get_Value(Type.Missing));
+                                        // In annual mode, column A holds plain year numbers.
+                                        sheetYear = Convert.ToInt32(((Excel.Range)objSheet.Cells[4, 1]).get_Value(Type.Missing));
                                     }
                                     else
                                     {
-                                        month = Convert.ToInt32(((Excel.Range)objSheet.Cells[3, 1]).get_Value(Type.Missing));
+                                        sheetYear = Convert.ToInt32(((Excel.Range)objSheet.Cells[3, 1]).get_Value(Type.Missing));
                                     }
                                     // This file starts later than the sheet. Existing rows are
                                     // stepped over and "x" is written into this file's columns,
                                     // until the row whose year matches this file's first year.
-                                    if (year > month) // insert cells
+                                    if (year > sheetYear) // insert cells
                                     {
                                         do
                                         {
@@ -854,19 +853,19 @@ namespace ExcelReader2
                                             {
                                                 // A cell that cannot be read as a year lets the
                                                 // expected year advance by one instead.
-                                                month = (int)((Excel.Range)objSheet.Cells[first_date_pos, 1]).get_Value(Type.Missing);
+                                                sheetYear = (int)((Excel.Range)objSheet.Cells[first_date_pos, 1]).get_Value(Type.Missing);
                                             }
                                             catch
                                             {
-                                                month++;
+                                                sheetYear++;
                                             }
                                         }
-                                        while (year > month && data_line != null);
+                                        while (year > sheetYear && data_line != null);
                                         // The current data line is written at the row the loop
                                         // stopped on.
                                         line_no = first_date_pos;
                                     }
-                                    else if (year < month) // cells exist
+                                    else if (year < sheetYear) // cells exist
                                     {
                                         do
                                         {
@@ -889,7 +888,7 @@ namespace ExcelReader2
                                             year = Convert.ToInt32(tempString);
                                             size = tempLine.Length;
                                         }
-                                        while (year < month && data_line != null);
+                                        while (year < sheetYear && data_line != null);
                                         line_no = first_date_pos;
                                         if (data_line == null) continue;
                                     }
@@ -1057,7 +1056,7 @@ namespace ExcelReader2
                     else write_pos += size;
                     sr.Close();
                     // Progress is counted per file, not per sheet.
-                    newform.UpdateProgress(count);
+                    progressForm.UpdateProgress(count);
                     count++;
                     successFiles = successFiles + currentFile + "\n";
                 }
@@ -1109,9 +1108,9 @@ namespace ExcelReader2
                             where++;
                         }
                     }                  
-                    Excel.Range rangy = objSheet.get_Range("B1", misValue);
-                    rangy.EntireColumn.Delete(misValue);
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(rangy)) System.Runtime.InteropServices.Marshal.ReleaseComObject(rangy);
+                    Excel.Range secondColumn = objSheet.get_Range("B1", misValue);
+                    secondColumn.EntireColumn.Delete(misValue);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(secondColumn)) System.Runtime.InteropServices.Marshal.ReleaseComObject(secondColumn);
                 }
                 // This sheet's COM reference is released before the next sheet is created.
                 if (System.Runtime.InteropServices.Marshal.IsComObject(objSheet)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(objSheet);
@@ -1138,7 +1137,7 @@ namespace ExcelReader2
                 MessageBox.Show(successFiles, "Success", MessageBoxButtons.OK, MessageBoxIcon.None);
                 // ConvertFiles runs on a worker thread. The progress form belongs to the UI
                 // thread, so it must be closed through BeginInvoke.
-                newform.BeginInvoke(new Action(() => newform.Close())); // make sure the close happens on the main thread
+                progressForm.BeginInvoke(new Action(() => progressForm.Close())); // make sure the close happens on the main thread
                 isFileSaved = true;
             }
             catch (Exception)
@@ -1150,8 +1149,8 @@ namespace ExcelReader2
                 objApp.Quit();
                 releaseObject(objBook);
                 releaseObject(objApp);
-                if (newform.IsHandleCreated)
-                    newform.BeginInvoke(new Action(() => newform.Close())); // make sure the close happens on the main thread
+                if (progressForm.IsHandleCreated)
+                    progressForm.BeginInvoke(new Action(() => progressForm.Close())); // make sure the close happens on the main thread
             }
             // The workbook is opened in Excel only when the save succeeded.
             if (cbxViewFile.Checked)
@@ -1176,18 +1175,18 @@ namespace ExcelReader2
         /// </summary>
         public static int findPeriod(string aFile)
         {
-            int[] years = new int[7];
+            int[] periods = new int[7];
             char[] seps = { '\t' };
-            int a = 0;
-            string d;
+            int count = 0;
+            string line;
             StreamReader sr = new StreamReader(aFile);
 
             // read two lines (metadata) and two lines of output, check to find date range
-            d = sr.ReadLine();
-            d = sr.ReadLine();
-            while ((d = sr.ReadLine()) != null && a < 7) // grab the first 7 lines and find the max period
+            line = sr.ReadLine();
+            line = sr.ReadLine();
+            while ((line = sr.ReadLine()) != null && count < 7) // grab the first 7 lines and find the max period
             {
-                string[] tempLine = d.Split(seps);
+                string[] tempLine = line.Split(seps);
                 // A four-character date token holds only a year, so the file is treated as annual
                 // at once.
                 if (tempLine[0].Length.Equals(4))
@@ -1201,24 +1200,24 @@ namespace ExcelReader2
                 string tempString2 = tempLine[0].Substring(4);
                 int tempYear = Convert.ToInt32(tempString);
                 int tempMonth = Convert.ToInt32(tempString2);
-                years[a] = tempMonth;
-                a++;
+                periods[count] = tempMonth;
+                count++;
             }
             sr.Close();
             // The largest period seen among the sampled rows decides the frequency. Unused slots
             // stay 0. For example, sampled periods 1,2,3,4,1,2,3 give a maximum of 4, which maps
             // to quarterly.
-            int val = years.Max(); // find max period in year/period file
+            int maxPeriod = periods.Max(); // find max period in year/period file
 
             // Any period above 6 can only come from monthly data.
-            if (val > 6)
+            if (maxPeriod > 6)
                 return 12;
-            if (val.Equals(6)) return 6;
+            if (maxPeriod.Equals(6)) return 6;
             // A maximum of 0 means no data line was read after the two headers, so annual is
             // assumed.
-            if (val.Equals(0)) return 1;
+            if (maxPeriod.Equals(0)) return 1;
             // A maximum of 1 or 2 maps to 2. Anything from 3 to 5 falls through to 4.
-            if (val < 3) return 2;
+            if (maxPeriod < 3) return 2;
             return 4;
         }
 
@@ -1421,7 +1420,7 @@ namespace ExcelReader2
             {
                 XmlSerializer xs = new XmlSerializer(typeof(FileTypeOrder));
                 TextWriter writer = new StreamWriter(xmf);
-                xs.Serialize(writer, ds);
+                xs.Serialize(writer, fileTypeOrder);
                 writer.Close();
             }
             catch
@@ -1452,7 +1451,7 @@ namespace ExcelReader2
             
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                textBox1.Text = saveFileDialog1.FileName;
+                txtSaveFile.Text = saveFileDialog1.FileName;
                 directory = Path.GetDirectoryName(saveFileDialog1.FileName);
             }
         }
@@ -1515,7 +1514,7 @@ namespace ExcelReader2
             multOrsing = new ArrayList();
 
             oDirInfo = new DirectoryInfo(outputFileExplorer.SelectedItem.Path);
-            string saveName = textBox1.Text;
+            string saveName = txtSaveFile.Text;
             // A name that resolves inside the selected folder is tried first. A full path fails
             // that test when joined to the folder, so it is then taken as given.
             if (IsFileNameValid(oDirInfo + "\\" + saveName) || IsFileNameValid(saveName))
@@ -1611,8 +1610,8 @@ namespace ExcelReader2
                             foreach (Object obj2 in fileList.SelectedItems)
                             {
                                 string temporary2 = (string)obj2;
-                                bool hasWk = false;
-                                bool hasW5 = false;
+                                bool has12 = false;
+                                bool has6 = false;
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
@@ -1716,17 +1715,17 @@ namespace ExcelReader2
                                         periodFlags.Add(12);
                                         multOrsing.Add("M");
                                         result[pos] = valOf12;
-                                        hasWk = true;
+                                        has12 = true;
                                         WorksheetCount++;
                                     }
 
                                     if (valOf6.Count > 0)
                                     {
                                         periodFlags.Add(6);
-                                        hasW5 = true;
+                                        has6 = true;
                                         multOrsing.Add("M");
                                         WorksheetCount++;
-                                        if (hasWk) result[pos + 1] = valOf6;
+                                        if (has12) result[pos + 1] = valOf6;
                                         else result[pos] = valOf6;
                                     }
 
@@ -1736,13 +1735,13 @@ namespace ExcelReader2
                                         has4 = true;
                                         multOrsing.Add("M");
                                         WorksheetCount++;
-                                        if (hasWk) {
-                                            if(hasW5) result[pos + 2] = valOf4;
+                                        if (has12) {
+                                            if(has6) result[pos + 2] = valOf4;
                                             else result[pos + 1] = valOf4;
                                         }                                            
                                         else
                                         {
-                                            if(hasW5) result[pos+1] = valOf4;
+                                            if(has6) result[pos+1] = valOf4;
                                             else result[pos] = valOf4;
                                         }                              
                                     }
@@ -1753,8 +1752,8 @@ namespace ExcelReader2
                                         has2 = true;
                                         multOrsing.Add("M");
                                         WorksheetCount++;
-                                        if (hasWk) {
-                                            if (hasW5) {
+                                        if (has12) {
+                                            if (has6) {
                                                 if (has4) result[pos + 3] = valOf2;
                                                 else result[pos + 2] = valOf2;
                                             }                                               
@@ -1764,7 +1763,7 @@ namespace ExcelReader2
                                             }                                                
                                         }                                           
                                         else {
-                                            if (hasW5) {
+                                            if (has6) {
                                                 if (has4) result[pos + 2] = valOf2;
                                                 else result[pos + 1] = valOf2;
                                             }                                                
@@ -1781,8 +1780,8 @@ namespace ExcelReader2
                                         has1 = true;
                                         multOrsing.Add("M");
                                         WorksheetCount++;
-                                        if (hasWk) {
-                                            if (hasW5) {
+                                        if (has12) {
+                                            if (has6) {
                                                 if (has4) {
                                                     if (has2) result[pos + 4] = valOf1;
                                                     else result[pos + 3] = valOf1;
@@ -1804,7 +1803,7 @@ namespace ExcelReader2
                                             }                                              
                                         }                                            
                                         else {
-                                            if (hasW5) {
+                                            if (has6) {
                                                 if (has4) {
                                                     if (has2) result[pos + 3] = valOf1;
                                                     else result[pos + 2] = valOf1;
@@ -1906,8 +1905,8 @@ namespace ExcelReader2
                             foreach (Object obj2 in fileList.SelectedItems)
                             {
                                 string temporary2 = (string)obj2;
-                                bool hasWk = false;
-                                bool hasW5 = false;
+                                bool has12 = false;
+                                bool has6 = false;
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
@@ -2008,17 +2007,17 @@ namespace ExcelReader2
                                             periodFlags.Add(12);
                                             multOrsing.Add("M");
                                             result[pos] = valOf12;
-                                            hasWk = true;
+                                            has12 = true;
                                             WorksheetCount++;
                                         }
 
                                         if (valOf6.Count > 0)
                                         {
                                             periodFlags.Add(6);
-                                            hasW5 = true;
+                                            has6 = true;
                                             multOrsing.Add("M");
                                             WorksheetCount++;
-                                            if (hasWk) result[pos + 1] = valOf6;
+                                            if (has12) result[pos + 1] = valOf6;
                                             else result[pos] = valOf6;
                                         }
 
@@ -2028,14 +2027,14 @@ namespace ExcelReader2
                                             has4 = true;
                                             multOrsing.Add("M");
                                             WorksheetCount++;
-                                            if (hasWk)
+                                            if (has12)
                                             {
-                                                if (hasW5) result[pos + 2] = valOf4;
+                                                if (has6) result[pos + 2] = valOf4;
                                                 else result[pos + 1] = valOf4;
                                             }
                                             else
                                             {
-                                                if (hasW5) result[pos + 1] = valOf4;
+                                                if (has6) result[pos + 1] = valOf4;
                                                 else result[pos] = valOf4;
                                             }
                                         }
@@ -2046,9 +2045,9 @@ namespace ExcelReader2
                                             has2 = true;
                                             multOrsing.Add("M");
                                             WorksheetCount++;
-                                            if (hasWk)
+                                            if (has12)
                                             {
-                                                if (hasW5)
+                                                if (has6)
                                                 {
                                                     if (has4) result[pos + 3] = valOf2;
                                                     else result[pos + 2] = valOf2;
@@ -2061,7 +2060,7 @@ namespace ExcelReader2
                                             }
                                             else
                                             {
-                                                if (hasW5)
+                                                if (has6)
                                                 {
                                                     if (has4) result[pos + 2] = valOf2;
                                                     else result[pos + 1] = valOf2;
@@ -2080,9 +2079,9 @@ namespace ExcelReader2
                                             has1 = true;
                                             multOrsing.Add("M");
                                             WorksheetCount++;
-                                            if (hasWk)
+                                            if (has12)
                                             {
-                                                if (hasW5)
+                                                if (has6)
                                                 {
                                                     if (has4)
                                                     {
@@ -2111,7 +2110,7 @@ namespace ExcelReader2
                                             }
                                             else
                                             {
-                                                if (hasW5)
+                                                if (has6)
                                                 {
                                                     if (has4)
                                                     {
@@ -2170,12 +2169,12 @@ namespace ExcelReader2
                     {
                         // The conversion runs on its own thread while the progress dialog is shown
                         // modally. Cancelling the dialog aborts the thread if it is still running.
-                        newform = new FrmProgress(fileArray);
-                        newform.Owner = this;
+                        progressForm = new FrmProgress(fileArray);
+                        progressForm.Owner = this;
                         threadX12A = new System.Threading.Thread(ConvertFiles);
                         threadX12A.Start();
 
-                        if (newform.ShowDialog() == DialogResult.Cancel)
+                        if (progressForm.ShowDialog() == DialogResult.Cancel)
                         {
                             try
                             {
@@ -2390,7 +2389,7 @@ namespace ExcelReader2
         /// <summary>
         /// Event handler that fires when the text in the save file textbox has been changed to do the error checking
         /// </summary>
-        private void textBox1_TextChanged_1(object sender, EventArgs e)
+        private void txtSaveFile_TextChanged(object sender, EventArgs e)
         {
             checkInputs();
         }
@@ -2406,7 +2405,7 @@ namespace ExcelReader2
         /// <summary>
         /// Event handler that fires when the file type dropdown box changes
         /// </summary>
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void cbxFileType_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
             {
@@ -2426,20 +2425,20 @@ namespace ExcelReader2
         /// <summary>
         /// Event handler that fires when the change file type order button has been clicked
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void customizeButton_Click(object sender, EventArgs e)
         {
-            ChangeFileTypeOrder ctf = new ChangeFileTypeOrder(extensions);
-            if (ctf.ShowDialog() == DialogResult.OK)
+            ChangeFileTypeOrder changeOrder = new ChangeFileTypeOrder(extensions);
+            if (changeOrder.ShowDialog() == DialogResult.OK)
             {
-                // The new order is written to FileTypeOrder.xml at once and also kept in ds, so it
-                // is saved again on close.
-                extensions = ctf.GetExtensions();
-                ds.extensions = extensions;
+                // The new order is written to FileTypeOrder.xml at once and also kept in
+                // fileTypeOrder, so it is saved again on close.
+                extensions = changeOrder.GetExtensions();
+                fileTypeOrder.extensions = extensions;
                 try
                 {
                     XmlSerializer xs = new XmlSerializer(typeof(FileTypeOrder));
                     TextWriter writer = new StreamWriter(xmf);
-                    xs.Serialize(writer, ds);
+                    xs.Serialize(writer, fileTypeOrder);
                     writer.Close();
                 }
                 catch
@@ -2471,7 +2470,7 @@ namespace ExcelReader2
             this.outputFileExplorer = new ExpTreeLib.ExpTree();
             this.seriesList = new System.Windows.Forms.ListBox();
             this.cbxFileFilter = new System.Windows.Forms.ComboBox();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.txtSaveFile = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
             this.browseButton = new System.Windows.Forms.Button();
             this.goButton = new System.Windows.Forms.Button();
@@ -2484,7 +2483,7 @@ namespace ExcelReader2
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.splitContainer2 = new System.Windows.Forms.SplitContainer();
             this.cbxFileType = new System.Windows.Forms.ComboBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.customizeButton = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -2539,15 +2538,15 @@ namespace ExcelReader2
             this.cbxFileFilter.TabIndex = 0;
             this.cbxFileFilter.SelectedIndexChanged += new System.EventHandler(this.fileFilter_SelectedIndexChanged);
             // 
-            // textBox1
+            // txtSaveFile
             // 
-            this.textBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
+            this.txtSaveFile.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.textBox1.Location = new System.Drawing.Point(77, 391);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(364, 20);
-            this.textBox1.TabIndex = 3;
-            this.textBox1.TextChanged += new System.EventHandler(this.textBox1_TextChanged_1);
+            this.txtSaveFile.Location = new System.Drawing.Point(77, 391);
+            this.txtSaveFile.Name = "txtSaveFile";
+            this.txtSaveFile.Size = new System.Drawing.Size(364, 20);
+            this.txtSaveFile.TabIndex = 3;
+            this.txtSaveFile.TextChanged += new System.EventHandler(this.txtSaveFile_TextChanged);
             // 
             // label1
             // 
@@ -2708,25 +2707,25 @@ namespace ExcelReader2
             this.cbxFileType.Name = "cbxFileType";
             this.cbxFileType.Size = new System.Drawing.Size(203, 21);
             this.cbxFileType.TabIndex = 0;
-            this.cbxFileType.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.cbxFileType.SelectedIndexChanged += new System.EventHandler(this.cbxFileType_SelectedIndexChanged);
             // 
-            // button1
+            // customizeButton
             // 
-            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.button1.Location = new System.Drawing.Point(468, 319);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(209, 23);
-            this.button1.TabIndex = 12;
-            this.button1.Text = "Customize File Type List";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.customizeButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.customizeButton.Location = new System.Drawing.Point(468, 319);
+            this.customizeButton.Name = "customizeButton";
+            this.customizeButton.Size = new System.Drawing.Size(209, 23);
+            this.customizeButton.TabIndex = 12;
+            this.customizeButton.Text = "Customize File Type List";
+            this.customizeButton.UseVisualStyleBackColor = true;
+            this.customizeButton.Click += new System.EventHandler(this.customizeButton_Click);
             // 
             // Excel_Writer_alt
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(696, 424);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.customizeButton);
             this.Controls.Add(this.splitContainer1);
             this.Controls.Add(this.groupBox1);
             this.Controls.Add(this.cbxViewFile);
@@ -2734,7 +2733,7 @@ namespace ExcelReader2
             this.Controls.Add(this.goButton);
             this.Controls.Add(this.browseButton);
             this.Controls.Add(this.label1);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.txtSaveFile);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "Excel_Writer_alt";
             this.Text = "X-13-Data: Excel Writer";
@@ -2760,13 +2759,13 @@ namespace ExcelReader2
         private Object misValue = System.Reflection.Missing.Value;
         #region member declarations
         private Start s_parent;
-        private FileTypeOrder ds;
+        private FileTypeOrder fileTypeOrder;
         private string xmf;
         private string directory;
         private DirectoryInfo oDirInfo;
         string saveFile;
         System.Threading.Thread threadX12A;
-        private FrmProgress newform;
+        private FrmProgress progressForm;
         public static string Config;
         ArrayList[] fileArray;
         ArrayList periodFlags;
@@ -2775,7 +2774,7 @@ namespace ExcelReader2
         private ExpTreeLib.ExpTree outputFileExplorer;
         private System.Windows.Forms.Button browseButton;
         private System.Windows.Forms.Button goButton;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox txtSaveFile;
         private System.Windows.Forms.CheckBox cbxViewFile;
         private System.Windows.Forms.Button cancelButton;
         private System.Windows.Forms.ListBox seriesList;
@@ -2788,7 +2787,7 @@ namespace ExcelReader2
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.SplitContainer splitContainer2;
         private System.Windows.Forms.ComboBox cbxFileType;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button customizeButton;
         private System.ComponentModel.IContainer components = null;
         #endregion
     }

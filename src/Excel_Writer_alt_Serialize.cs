@@ -17,7 +17,7 @@ namespace ExcelReader2
     public class Excel_Writer_alt_Serialize : System.Windows.Forms.Form
     {
         private Start s_parent;
-        private FileTypeOrder ds;
+        private FileTypeOrder fileTypeOrder;
         private string xmf;
 
         private string directory;
@@ -28,7 +28,7 @@ namespace ExcelReader2
         private ArrayList alMetaDirectoriesOut = new ArrayList();
         private ArrayList alMetaFilesOut     = new ArrayList();
         private System.Threading.Thread threadX12A;
-        private FrmProgress newform;
+        private FrmProgress progressForm;
         public static string Config;
         ArrayList[] fileArray;
         private System.Reflection.Missing misValue = System.Reflection.Missing.Value;
@@ -37,7 +37,7 @@ namespace ExcelReader2
         private ExpTreeLib.ExpTree outputFileExplorer;
         private System.Windows.Forms.ListBox seriesList;
         private System.Windows.Forms.ComboBox cbxFileFilter;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox txtSaveFile;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Button browseButton;
         private System.Windows.Forms.Button goButton;
@@ -57,7 +57,7 @@ namespace ExcelReader2
             this.outputFileExplorer = new ExpTreeLib.ExpTree();
             this.seriesList = new System.Windows.Forms.ListBox();
             this.cbxFileFilter = new System.Windows.Forms.ComboBox();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.txtSaveFile = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
             this.browseButton = new System.Windows.Forms.Button();
             this.goButton = new System.Windows.Forms.Button();
@@ -124,15 +124,15 @@ namespace ExcelReader2
             this.cbxFileFilter.TabIndex = 0;
             this.cbxFileFilter.SelectedIndexChanged += new System.EventHandler(this.fileFilter_SelectedIndexChanged);
             // 
-            // textBox1
+            // txtSaveFile
             // 
-            this.textBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
+            this.txtSaveFile.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.textBox1.Location = new System.Drawing.Point(77, 391);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(459, 20);
-            this.textBox1.TabIndex = 3;
-            this.textBox1.TextChanged += new System.EventHandler(this.textBox1_TextChanged_1);
+            this.txtSaveFile.Location = new System.Drawing.Point(77, 391);
+            this.txtSaveFile.Name = "txtSaveFile";
+            this.txtSaveFile.Size = new System.Drawing.Size(459, 20);
+            this.txtSaveFile.TabIndex = 3;
+            this.txtSaveFile.TextChanged += new System.EventHandler(this.txtSaveFile_TextChanged);
             // 
             // label1
             // 
@@ -295,7 +295,7 @@ namespace ExcelReader2
             this.cbxFileType.Name = "cbxFileType";
             this.cbxFileType.Size = new System.Drawing.Size(203, 21);
             this.cbxFileType.TabIndex = 0;
-            this.cbxFileType.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.cbxFileType.SelectedIndexChanged += new System.EventHandler(this.cbxFileType_SelectedIndexChanged);
             // 
             // Excel_Writer_alt_Serialize
             // 
@@ -309,7 +309,7 @@ namespace ExcelReader2
             this.Controls.Add(this.goButton);
             this.Controls.Add(this.browseButton);
             this.Controls.Add(this.label1);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.txtSaveFile);
             this.Name = "Excel_Writer_alt_Serialize";
             this.Text = "X-13-Data: Excel Writer";
             this.Closing += new System.ComponentModel.CancelEventHandler(this.Excel_Writer_alt_Closing);
@@ -397,15 +397,15 @@ namespace ExcelReader2
                         typeof(FileTypeOrder));
                     using (TextReader r =
                         new StreamReader(xmf))
-                        ds = (FileTypeOrder)x.Deserialize(r);
+                        fileTypeOrder = (FileTypeOrder)x.Deserialize(r);
 
                 }
                 else
-                    ds = new FileTypeOrder();
+                    fileTypeOrder = new FileTypeOrder();
             }
             catch
             {
-                ds = new FileTypeOrder();
+                fileTypeOrder = new FileTypeOrder();
             }
 
             // The series list is filled once the tree has expanded to the saved folder.
@@ -473,7 +473,7 @@ namespace ExcelReader2
                 TextWriter t =
                      new StreamWriter(xmf);
 
-                x.Serialize(t, ds);
+                x.Serialize(t, fileTypeOrder);
                 t.Close();
             }
             catch
@@ -497,7 +497,7 @@ namespace ExcelReader2
 
             if (dlgSave.ShowDialog() == DialogResult.OK)
             {
-                textBox1.Text = dlgSave.FileName;
+                txtSaveFile.Text = dlgSave.FileName;
                 directory = Path.GetDirectoryName(dlgSave.FileName);
             }
         }
@@ -556,7 +556,7 @@ namespace ExcelReader2
             oDirInfo = new DirectoryInfo(outputFileExplorer.SelectedItem.Path);
 
 
-            directoryOut = textBox1.Text;
+            directoryOut = txtSaveFile.Text;
             //Check to see if the Excel file name is valid, if so promt then overwrite
             if (IsFileNameValid(oDirInfo + @"\" + directoryOut) || IsFileNameValid(directoryOut))
             {
@@ -971,11 +971,11 @@ namespace ExcelReader2
                     {
                         // The conversion runs on a worker thread while the progress dialog is
                         // shown modally. Cancel calls Abort on the thread.
-                        newform = new FrmProgress(fileArray);
-                        newform.Owner = this;
+                        progressForm = new FrmProgress(fileArray);
+                        progressForm.Owner = this;
                         threadX12A = new Thread(new ThreadStart(ConvertFiles));
                         threadX12A.Start();
-                        if (newform.ShowDialog() == DialogResult.Cancel)
+                        if (progressForm.ShowDialog() == DialogResult.Cancel)
                         {
                             try
                             {
@@ -1607,7 +1607,7 @@ namespace ExcelReader2
                         selIndex += num_columns;
 
                     sr.Close();
-                    newform.UpdateProgress(fileCounter);
+                    progressForm.UpdateProgress(fileCounter);
                     fileCounter++;
 
                     //Nextcolumn
@@ -1705,7 +1705,7 @@ namespace ExcelReader2
                             MessageBoxIcon.None);
                 // The progress form was created on the UI thread, so it is closed through
                 // BeginInvoke and not directly from this worker thread.
-                newform.BeginInvoke((Action)(() => newform.Close()));
+                progressForm.BeginInvoke((Action)(() => progressForm.Close()));
                 isSaved2Excel = true;
             }
             catch
@@ -1717,7 +1717,7 @@ namespace ExcelReader2
                 excelWo.Quit();
                 releaseObject(workbook);
                 releaseObject(excelWo);
-                newform.BeginInvoke((Action)(() => newform.Close()));
+                progressForm.BeginInvoke((Action)(() => progressForm.Close()));
             }
             //Open the file
             if (cbxViewFile.Checked && isSaved2Excel)
@@ -2575,11 +2575,11 @@ namespace ExcelReader2
 
         private void checkInputs()
         {
-            if (textBox1.Text != "")
+            if (txtSaveFile.Text != "")
             {
-                System.IO.FileInfo fi = new System.IO.FileInfo(textBox1.Text);
+                System.IO.FileInfo fi = new System.IO.FileInfo(txtSaveFile.Text);
                 //If valid name, end in xlsx or xlsx and some items are selected enable go 
-                if (IsFileNameValid(textBox1.Text) && (fi.Extension.Equals(@".xlsx") || fi.Extension.Equals(@".xls")))
+                if (IsFileNameValid(txtSaveFile.Text) && (fi.Extension.Equals(@".xlsx") || fi.Extension.Equals(@".xls")))
                 {
                     // Go is enabled only when the save name has an existing folder, ends in .xlsx
                     // or .xls, and both lists have a selection.
@@ -2681,9 +2681,9 @@ namespace ExcelReader2
             DirectoryInfo oDirInfo = new DirectoryInfo(outputFileExplorer.SelectedItem.Path);
             string dataname;
             string seriesDataFile;
-            // The order of ds.extensions sets the order of types in fileList. Each entry starts
-            // with a dot, which Substring(1) removes.
-            string[] extensions = ds.extensions;
+            // The order of fileTypeOrder.extensions sets the order of types in fileList. Each entry
+            // starts with a dot, which Substring(1) removes.
+            string[] extensions = fileTypeOrder.extensions;
             if (cbxFileFilter.SelectedItem.ToString().Equals("Series"))
             {
                 foreach (string s in extensions)
@@ -2744,7 +2744,7 @@ namespace ExcelReader2
             }
         }
 
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void cbxFileType_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
             {
@@ -2762,7 +2762,7 @@ namespace ExcelReader2
                 fileList.Items.Clear();
             }
         }
-        private void textBox1_TextChanged_1(object sender, EventArgs e)
+        private void txtSaveFile_TextChanged(object sender, EventArgs e)
         {
             checkInputs();
         }

@@ -131,7 +131,7 @@ namespace ExcelReader2.Tests
             Write("book.xlsx", "kept");
             Excel_Writer_alt writer = Open();
             Button go = Get<Button>(writer, "goButton");
-            TextBox name = Get<TextBox>(writer, "textBox1");
+            TextBox name = Get<TextBox>(writer, "txtSaveFile");
             name.Text = "book.xlsx";
             Assert.False(go.Enabled);
             Select(Get<ListBox>(writer, "seriesList"), "alpha");
@@ -247,7 +247,7 @@ namespace ExcelReader2.Tests
         /// <summary>Clicks Go, then Cancel on the progress dialog once its bar meets when, and waits for the conversion thread.</summary>
         private static void CancelGo(Excel_Writer_alt writer, string name, Func<ProgressBar, bool> when)
         {
-            Get<TextBox>(writer, "textBox1").Text = name;
+            Get<TextBox>(writer, "txtSaveFile").Text = name;
             Timer timer = new Timer { Interval = 10 };
             timer.Tick += (sender, e) =>
             {

@@ -21,7 +21,7 @@ namespace ExcelReader2.Tests
                 act(dialog, Get<ListBox>(dialog, "fileList"));
             };
             timer.Start();
-            Get<Button>(writer, "button1").PerformClick();
+            Get<Button>(writer, "customizeButton").PerformClick();
         }
 
         private static string[] Types(Excel_Writer_alt writer)

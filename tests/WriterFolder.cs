@@ -136,7 +136,7 @@ namespace ExcelReader2.Tests
         {
             Get<RadioButton>(writer, bySeries ? "rbtnBySeries" : "rbtnByType").Checked = true;
             Get<CheckBox>(writer, "cbxViewFile").Checked = view;
-            Get<TextBox>(writer, "textBox1").Text = name;
+            Get<TextBox>(writer, "txtSaveFile").Text = name;
             Answer("Success");
             Get<Button>(writer, "goButton").PerformClick();
         }
