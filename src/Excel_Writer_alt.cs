@@ -24,7 +24,6 @@ namespace ExcelReader2
             Config = Application.StartupPath + "\\config.txt";
             cbxFileFilter.SelectedIndex = 0;
             cbxFileType.SelectedIndex = 0;
-            int i = cbxFileFilter.SelectedIndex;
 
             // The first line of the config file is the folder shown last. If the file is empty,
             // the start-up folder is expanded instead.
@@ -1086,12 +1085,9 @@ namespace ExcelReader2
                         while (((Excel.Range)objSheet.Cells[where, 2]).Value2 != null)
                         {
                             DateTime temp = (DateTime)((Excel.Range)objSheet.Cells[where, 2]).get_Value(Type.Missing);
-                            int year = temp.Year;
-                            string syear = year.ToString();
-                            int month = temp.Month;
                             // The month of the stored date is the period number. For example, 1
                             // March 1998 becomes "P3-1998".
-                            objSheet.Cells[where, 1] = "P" + month + "-" + syear;
+                            objSheet.Cells[where, 1] = "P" + temp.Month + "-" + temp.Year;
                             where++;
                         }
                     }
@@ -1100,11 +1096,8 @@ namespace ExcelReader2
                         while (((Excel.Range)objSheet.Cells[where, 2]).Value2 != null)
                         {
                             DateTime temp = (DateTime)((Excel.Range)objSheet.Cells[where, 2]).get_Value(Type.Missing);
-                            int year = temp.Year;
-                            string syear = year.ToString();
-                            int month = temp.Month;
                             // For example, 1 March 1998 becomes "Q3-1998".
-                            objSheet.Cells[where, 1] = "Q" + month + "-" + syear;
+                            objSheet.Cells[where, 1] = "Q" + temp.Month + "-" + temp.Year;
                             where++;
                         }
                     }                  
@@ -1273,8 +1266,7 @@ namespace ExcelReader2
                     if (d.Exists)
                     {
                         FileInfo[] Files;
-                        string Extension = "";
-                        Extension = cbxFileFilter.SelectedItem.ToString();
+                        string Extension = cbxFileFilter.SelectedItem.ToString();
 
                         if (Extension.Equals("Metafile"))
                         {
@@ -1320,7 +1312,7 @@ namespace ExcelReader2
                             }
                             // A series with several of these files appears once. The list is
                             // sorted by name.
-                            List<string> tempUnique = (tempList.Distinct()).ToList();
+                            List<string> tempUnique = tempList.Distinct().ToList();
                             tempUnique.Sort();
                             for (int z = 0; z < tempUnique.Count; z++)
                             {
@@ -1347,9 +1339,8 @@ namespace ExcelReader2
             if (cbxFileFilter.SelectedItem.ToString().Equals("Series"))
             {
                 string tempPath;
-                foreach (string ext in extensions)
+                foreach (string currentExt in extensions)
                 {
-                    string currentExt = ext;
                     foreach (int i in seriesList.SelectedIndices)
                     {
                         string currentSeries = seriesList.Items[i].ToString();
@@ -1380,9 +1371,8 @@ namespace ExcelReader2
             {
                 if (!(seriesList.SelectedIndex == -1))
                 {
-                    foreach (string ext in extensions)
+                    foreach (string currentExt in extensions)
                     {
-                        string currentExt = ext;
                         if (cbxFileType.SelectedIndex.Equals(0))
                         {
                             if (!fileList.Items.Contains(seriesName(currentExt)))
@@ -1411,10 +1401,8 @@ namespace ExcelReader2
             {
                 File.Delete(Config);
             }
-            StreamWriter sw = null;
-            sw = new StreamWriter(Config);
-            string path = oDirInfo.ToString();
-            sw.WriteLine(path);
+            StreamWriter sw = new StreamWriter(Config);
+            sw.WriteLine(oDirInfo.ToString());
             sw.Close();
             try
             {
@@ -1497,7 +1485,7 @@ namespace ExcelReader2
             {
                 int modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }
@@ -1560,15 +1548,11 @@ namespace ExcelReader2
                                 fileArray[i] = new ArrayList();
                             }
                             int pos = 0;
-                            foreach (Object obj in seriesList.SelectedItems)
+                            foreach (string base_name in seriesList.SelectedItems)
                             {
-                                string temporary = (string)obj;
-                                string base_name = temporary;
-
-                                foreach (Object obj2 in fileList.SelectedItems)
+                                foreach (string fileType in fileList.SelectedItems)
                                 {
-                                    string temporary2 = (string)obj2;
-                                    fileString = temporary2.ToString();
+                                    fileString = fileType;
                                     string end;
                                     // The file list shows either descriptions or raw extensions.
                                     // Descriptions are mapped back through seriesExt, so each
@@ -1607,16 +1591,15 @@ namespace ExcelReader2
                                 fileArray[i] = new ArrayList();
                             }
                             int pos = 0;
-                            foreach (Object obj2 in fileList.SelectedItems)
+                            foreach (string fileType in fileList.SelectedItems)
                             {
-                                string temporary2 = (string)obj2;
                                 bool has12 = false;
                                 bool has6 = false;
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
                                 WorksheetCount = 1; // one sheet unless the type is split by frequency below
-                                fileString = temporary2.ToString();
+                                fileString = fileType;
                                 string end;
                                 if (cbxFileType.SelectedIndex.Equals(0))
                                 {
@@ -1626,10 +1609,8 @@ namespace ExcelReader2
                                 {
                                     end = fileString;
                                 }
-                                foreach (Object obj in seriesList.SelectedItems)
+                                foreach (string base_name in seriesList.SelectedItems)
                                 {
-                                    string temporary = (string)obj;
-                                    string base_name = temporary.ToString();
                                     fileString = oDirInfo + "\\" + base_name + "." + end;
 
                                     if (File.Exists(fileString))
@@ -1642,9 +1623,8 @@ namespace ExcelReader2
                                 int[] tempPeriodArray = new int[fileArray[pos].Count];
 
                                 int posCounter = 0;
-                                foreach (Object obj in fileArray[pos])
+                                foreach (string path in fileArray[pos])
                                 {
-                                    string path = (string)obj;
                                     tempPeriodArray[posCounter] = findPeriod(path);
                                     posCounter++;
                                 }
@@ -1846,8 +1826,7 @@ namespace ExcelReader2
                         // line of every metafile becomes one series entry.
                         foreach (FileInfo fi in seriesList.SelectedItems)
                         {
-                            string temporary = (string)fi.Name;
-                            string fileString2 = oDirInfo + "\\" + temporary;
+                            string fileString2 = oDirInfo + "\\" + fi.Name;
                             readFromTemp.Add(ParseMetaFile(fileString2, false));
                         }
                         numSeries = alMetaFilesOut.Count;
@@ -1860,19 +1839,16 @@ namespace ExcelReader2
                                 fileArray[i] = new ArrayList();
                             }
                             int pos = 0;
-                            foreach (Object obj in alMetaFilesOut)
+                            foreach (string fileName in alMetaFilesOut)
                             {
-                                string temporary = (string)obj;
-                                string base_name = temporary.ToString();
                                 // alMetaDirectoriesOut and alMetaFilesOut are filled in step by
                                 // ParseMetaFile, so the same index pairs a directory with its
                                 // file.
-                                base_name = (string)alMetaDirectoriesOut[pos] + base_name;
+                                string base_name = (string)alMetaDirectoriesOut[pos] + fileName;
 
-                                foreach (Object obj2 in fileList.SelectedItems)
+                                foreach (string fileType in fileList.SelectedItems)
                                 {
-                                    string temporary2 = (string)obj2;
-                                    fileString = temporary2.ToString();
+                                    fileString = fileType;
                                     string end;
                                     if (cbxFileType.SelectedIndex.Equals(0))
                                     {
@@ -1902,16 +1878,15 @@ namespace ExcelReader2
                                 fileArray[i] = new ArrayList();
                             }
                             int pos = 0;
-                            foreach (Object obj2 in fileList.SelectedItems)
+                            foreach (string fileType in fileList.SelectedItems)
                             {
-                                string temporary2 = (string)obj2;
                                 bool has12 = false;
                                 bool has6 = false;
                                 bool has4 = false;
                                 bool has2 = false;
                                 bool has1 = false;
                                 WorksheetCount = 1; // one sheet unless the type is split by frequency below
-                                fileString = temporary2.ToString();
+                                fileString = fileType;
                                 string end;
                                 if (cbxFileType.SelectedIndex.Equals(0))
                                 {
@@ -1922,10 +1897,8 @@ namespace ExcelReader2
                                     end = fileString;
                                 }
                                 int i2 = 0;
-                                foreach (Object obj in alMetaFilesOut)
+                                foreach (string base_name in alMetaFilesOut)
                                 {
-                                    string temporary = (string)obj;
-                                    string base_name = temporary.ToString();
                                     // Here a backslash is added between the directory and the
                                     // name. The By Series branch above joins them without one.
                                     fileString = (string)alMetaDirectoriesOut[i2] + "\\" + base_name + "." + end;
@@ -1947,9 +1920,8 @@ namespace ExcelReader2
                                 }
                                 else
                                 {
-                                    foreach (Object obj in fileArray[pos])
+                                    foreach (string path in fileArray[pos])
                                     {
-                                        string path = (string)obj;
                                         tempPeriodArray[posCounter] = findPeriod(path);
                                         posCounter++;
                                     }
