@@ -470,18 +470,18 @@ namespace ExcelReader2
             // switch of display mode both see the new order. The array size comes from the count
             // taken in the constructor, which matches the number of list items because the list is
             // always filled from extensions.
-            string[] str1 = new string[length];
-            int i1 = 0;
-            foreach (object obj in this.fileList.Items)
+            string[] newOrder = new string[length];
+            int position = 0;
+            foreach (object item in this.fileList.Items)
             {
                 // In description mode each entry is mapped back to its extension.
                 if(this.cbxFileType.SelectedIndex.Equals(0))
-                    str1[i1] = Excel_Writer_alt.seriesExt(obj.ToString());
+                    newOrder[position] = Excel_Writer_alt.seriesExt(item.ToString());
                 else
-                    str1[i1] = obj.ToString();
-                ++i1;
+                    newOrder[position] = item.ToString();
+                ++position;
             }
-            this.extensions = str1;
+            this.extensions = newOrder;
         }
         /// <summary>
         /// Returns the order as of the last move. It is updated on every Up or Down click, not only
@@ -520,17 +520,17 @@ namespace ExcelReader2
 
             // This is the same read-back as in btnUp_Click: list order becomes extension order,
             // and descriptions are mapped back through seriesExt.
-            string[] str1 = new string[length];
-            int i1 = 0;
-            foreach (object obj in this.fileList.Items)
+            string[] newOrder = new string[length];
+            int position = 0;
+            foreach (object item in this.fileList.Items)
             {
                 if (this.cbxFileType.SelectedIndex.Equals(0))
-                    str1[i1] = Excel_Writer_alt.seriesExt(obj.ToString());
+                    newOrder[position] = Excel_Writer_alt.seriesExt(item.ToString());
                 else
-                    str1[i1] = obj.ToString();
-                ++i1;
+                    newOrder[position] = item.ToString();
+                ++position;
             }
-            this.extensions = str1;
+            this.extensions = newOrder;
         }
 
         /// <summary>
