@@ -459,10 +459,8 @@ namespace ExcelReader2
                 File.Delete(Config);
             }
 
-            System.IO.StreamWriter sw = null;
-            sw = new System.IO.StreamWriter(Config);
-            string a = oDirInfo.ToString();
-            sw.WriteLine(a);
+            System.IO.StreamWriter sw = new System.IO.StreamWriter(Config);
+            sw.WriteLine(oDirInfo.ToString());
             sw.Close();
 
             try
@@ -539,7 +537,7 @@ namespace ExcelReader2
             {
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }
@@ -1022,7 +1020,7 @@ namespace ExcelReader2
         public void ConvertFiles()
         {
             string line;
-            Excel.Application excelWo;
+            Excel.Application excelApp;
             Excel.Workbook workbook;
             Excel.Worksheet worksheet;
             int selIndex = 0;
@@ -1049,12 +1047,12 @@ namespace ExcelReader2
             int period = 12;
 
             //Start Excel and get Application object.
-            excelWo = new Excel.ApplicationClass();
+            excelApp = new Excel.ApplicationClass();
 
-            excelWo.DisplayAlerts = false;
+            excelApp.DisplayAlerts = false;
             // Create a new, empty workbook and add it to the collection returned 
             // by property Workbooks. The new workbook becomes the active workbook.
-            workbook = excelWo.Workbooks.Add(misValue);
+            workbook = excelApp.Workbooks.Add(misValue);
             //Loop through each ArrayList of files in fileArray and write it to its own sheet
             for (int k = 0; k < fileArray.Length; k++)
             {
@@ -1180,11 +1178,11 @@ namespace ExcelReader2
                     //First column is the date column
                     //Cell name is ex. A1
 
-                    int colnum = 3;
+                    int firstDataRow = 3;
                     // isMultCol is cleared for each sheet. Once a file in the sheet has a header
                     // row, data starts on row 4.
                     if (isMultCol)
-                        colnum = 4;
+                        firstDataRow = 4;
 
                     //Read each line of the input file
                     while ((line = sr.ReadLine()) != null)
@@ -1267,7 +1265,7 @@ namespace ExcelReader2
                                                 isMultCol = true;
                                                 //Write header data to first row
                                                 //Insert a row above the first row
-                                                Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + (colnum).ToString(), "A" + (colnum).ToString())).EntireRow;
+                                                Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + firstDataRow.ToString(), "A" + firstDataRow.ToString())).EntireRow;
                                                 modRow.Insert(Excel.XlInsertShiftDirection.xlShiftDown, misValue);
                                                 for (int i = 1; i < num_columns; i++)
                                                 {
@@ -1302,7 +1300,7 @@ namespace ExcelReader2
                             
                             //This if column writes header data if the has more than one row of header data
                             if (isMultCol)
-                                colnum = 4;
+                                firstDataRow = 4;
 
                             row_count++;
                         }
@@ -1395,7 +1393,7 @@ namespace ExcelReader2
                                         {
                                             //Current series
                                             //Insert a row above the first row
-                                            Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + (row_count).ToString(), "A" + (row_count).ToString())).EntireRow;
+                                            Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + row_count.ToString(), "A" + row_count.ToString())).EntireRow;
                                             modRow.Insert(Excel.XlInsertShiftDirection.xlShiftDown, misValue);
 
                                             //Move date variables down a row if it's the first line
@@ -1520,7 +1518,7 @@ namespace ExcelReader2
                                         {
                                             //Current series
                                             //Insert a row above the first row
-                                            Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + (row_count).ToString(), "A" + (row_count).ToString())).EntireRow;
+                                            Excel.Range modRow = ((Excel.Range)worksheet.get_Range("A" + row_count.ToString(), "A" + row_count.ToString())).EntireRow;
                                             modRow.Insert(Excel.XlInsertShiftDirection.xlShiftDown, misValue);
 
                                             //Move date variables down a row if it's the first line
@@ -1684,7 +1682,7 @@ namespace ExcelReader2
                 // SaveAs writes to the path picked in goButton_Click, in the format of its
                 // extension. If the save fails, for example because the file is open in Excel, the
                 // catch shows a message and closes the workbook without saving it.
-                excelWo.ActiveWorkbook.SaveAs(saveFile, getFileExtension(saveFile).Equals("xls") ? Excel.XlFileFormat.xlExcel8 : Excel.XlFileFormat.xlOpenXMLWorkbook, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
+                excelApp.ActiveWorkbook.SaveAs(saveFile, getFileExtension(saveFile).Equals("xls") ? Excel.XlFileFormat.xlExcel8 : Excel.XlFileFormat.xlOpenXMLWorkbook, misValue, misValue, misValue, misValue, Excel.XlSaveAsAccessMode.xlNoChange, misValue, misValue, misValue, misValue, misValue);
 
                 //Must dispose or the object won't let go of the file!!!!
                 System.GC.Collect();
@@ -1695,8 +1693,8 @@ namespace ExcelReader2
                 workbook.Close(Type.Missing,
                      Type.Missing, Type.Missing);
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workbook);
-                excelWo.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelWo);
+                excelApp.Quit();
+                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
 
                 // This runs on the worker thread. Without an attached console it returns at once.
                 Console.ReadLine();
@@ -1714,9 +1712,9 @@ namespace ExcelReader2
                                 "are trying to save to is not open.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 workbook.Close(false, misValue, misValue);
-                excelWo.Quit();
+                excelApp.Quit();
                 releaseObject(workbook);
-                releaseObject(excelWo);
+                releaseObject(excelApp);
                 progressForm.BeginInvoke((Action)(() => progressForm.Close()));
             }
             //Open the file
