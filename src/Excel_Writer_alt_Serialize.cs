@@ -606,7 +606,7 @@ namespace ExcelReader2
                                 //Add first column data
                                 foreach (String s in fileList.SelectedItems)
                                 {
-                                    string multipleFiles = s.ToString();
+                                    string multipleFiles = s;
                                     string ext;
                                     // Index 0 of cbxFileType lists descriptions, which are mapped
                                     // back to extensions. Index 1 lists the extensions themselves.
@@ -641,7 +641,7 @@ namespace ExcelReader2
                             {
                                 rowColFlags = 1;
                                 string multipleFiles, ext;
-                                string fileExt = s_ext.ToString();
+                                string fileExt = s_ext;
                                 if (cbxFileType.SelectedIndex.Equals(0))
                                     ext = seriesExt(fileExt);
                                 else
@@ -650,7 +650,7 @@ namespace ExcelReader2
                                 //loop through all series
                                 foreach (String s in seriesList.SelectedItems)
                                 {
-                                    string fileName = s.ToString();
+                                    string fileName = s;
                                     multipleFiles = oDirInfo + @"\" + fileName + @"." + ext;
                                     if (File.Exists(multipleFiles))
                                     {
@@ -790,13 +790,12 @@ namespace ExcelReader2
                             foreach (String s_name in alMetaFilesOut)
                             {
                                 string fileName = s_name;
-                                fileName = fileName.ToString();
                                 //Get the directory
                                 fileName = alMetaDirectoriesOut[j] + fileName;
                                 //Add first column data
                                 foreach (String file_type in fileList.SelectedItems)
                                 {
-                                    string multipleFiles = file_type.ToString();
+                                    string multipleFiles = file_type;
                                     string ext;
                                     if (cbxFileType.SelectedIndex.Equals(0))
                                         ext = seriesExt(multipleFiles);
@@ -827,7 +826,7 @@ namespace ExcelReader2
                             foreach (String f in fileList.SelectedItems)
                             {
                                 rowColFlags = 1;
-                                string fileExt = f.ToString();
+                                string fileExt = f;
                                 string multipleFiles, ext;
                                 if (cbxFileType.SelectedIndex.Equals(0))
                                     ext = seriesExt(fileExt);
@@ -837,7 +836,7 @@ namespace ExcelReader2
                                 int o = 0;
                                 foreach (String s in alMetaFilesOut)
                                 {
-                                    string fileName = s.ToString();
+                                    string fileName = s;
                                     // This branch adds a backslash after the directory, unlike the
                                     // by-series branch. The stored directories already end in one,
                                     // so the path gets a doubled separator, which Windows accepts.
